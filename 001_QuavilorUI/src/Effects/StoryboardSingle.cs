@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
@@ -492,8 +491,6 @@ namespace Quavilor.UI.Effects
             
         }
 
-        public enum RotateDirection { Clockwise90, CounterClockwise90, Clockwise180 };
-
         /// <summary>
         /// opacity is the fade's end value. 0 hides the element fully; 0.5 leaves it half visible.
         /// </summary>
@@ -576,6 +573,8 @@ namespace Quavilor.UI.Effects
             storyBoard.Begin();
         }
     }
+
+    public enum RotateDirection { Clockwise90, CounterClockwise90, Clockwise180, CounterClockwise180 };
 
     public static class StoryboardHelper
     {

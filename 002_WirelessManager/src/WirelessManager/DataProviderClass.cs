@@ -12,7 +12,6 @@ using Quavilor.Phone.Native;
 using Microsoft.Phone.Controls;
 using Quavilor.UI;
 using System.Threading;
-using Microsoft.Phone.Notification;
 
 namespace WirelessManager
 {

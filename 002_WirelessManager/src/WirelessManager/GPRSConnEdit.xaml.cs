@@ -16,38 +16,6 @@ using Quavilor.Phone.Native;
 
 namespace WirelessManager
 {
-    /// <summary>
-    /// Snapshot of the page's input values for restoring after navigating away.
-    /// isInGPRSConnEditPage marks that an edit visit is still in progress.
-    /// </summary>
-    public class GPRSConnEdit_TombstoneDataClass
-    {
-        public string GprsProfileConnName { get; set; }
-        public string GprsProfileApnName { get; set; }
-        public int GprsProfileAuthTypeSelectedIndex { get; set; }
-        public string GprsProfileUserName { get; set; }
-        public string GprsProfilePassword { get; set; }
-        public int GprsProfileProfCategorySelectedIndex { get; set; }
-
-        public bool GprsIsAlwaysOn { get; set; }
-
-        //For Proxy profile
-        public string ProxyProfileProxyAddress { get; set; }
-        public string ProxyProfilePort { get; set; }
-        public string ProxyProfileDomain { get; set; }
-
-        //For MMS profile
-        public string MMSProfileMMSC { get; set; }
-
-
-        public bool ts_bNewRec { get; set; }
-
-        public bool isInGPRSConnEditPage { get; set; }
-
-
-    }
-
-
     public partial class GPRSConnEdit : PhoneApplicationPage
     {
         private bool bNewRec;

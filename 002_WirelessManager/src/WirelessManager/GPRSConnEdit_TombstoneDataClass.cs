@@ -35,6 +35,9 @@ namespace WirelessManager
         public int GprsProfileProfCategorySelectedIndex;
 
         [DataMember]
+        public bool GprsIsAlwaysOn;
+
+        [DataMember]
         public string ProxyProfileProxyAddress;
 
         [DataMember]

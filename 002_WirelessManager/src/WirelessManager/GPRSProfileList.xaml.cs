@@ -11,10 +11,8 @@ using System.Xml;
 using Quavilor.Phone.Native;
 using System.Text;
 using System.Threading;
-using Quavilor.Phone.Native.Device;
 using System.Windows.Threading;
 using System.Collections.ObjectModel;
-using Quavilor.Smart.SVoice;
 
 namespace WirelessManager
 {

@@ -9,10 +9,8 @@ using Quavilor.Phone.Native;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using Microsoft.Phone.Tasks;
 using WirelessManager.Res;
 
-using Microsoft.Phone.Net.NetworkInformation;
 using WirelessManager.Effects;
 using System.Xml;
 

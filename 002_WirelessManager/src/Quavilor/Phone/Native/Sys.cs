@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Microsoft.Phone;
 using Microsoft.Phone.InteropServices;
-using Microsoft.Phone.Net.NetworkInformation;
 
 namespace Quavilor.Phone.Native
 {

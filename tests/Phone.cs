@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// A handset state in a temporary device folder (a copy of the sample) and the phone host run
+    /// on it in its own process, as a person would start the app.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        public const uint HKLM = Handset.Device.HKEY_LOCAL_MACHINE;
+        public const string WirelessManagerKey = @"System\State\Quavilor\Phone\WirelessManager";
+
+        public Phone()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "wm-test-" + Guid.NewGuid().ToString("N"));
+            string sample = Path.Combine(Root, "stubs", "PhoneHost", "device");
+            Directory.CreateDirectory(Folder);
+            foreach (string file in Directory.GetFiles(sample))
+                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+        }
+
+        public string Folder { get; private set; }
+
+        /// <summary>The handset state as it stands in the folder now; changes write through.</summary>
+        public Handset.Device State
+        {
+            get { return Handset.Device.Load(Folder); }
+        }
+
+        public static string Root
+        {
+            get
+            {
+                string dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "WirelessManager.sln")))
+                    dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
+
+        public void Set(string name, uint value)
+        {
+            State.SetDword(HKLM, WirelessManagerKey, name, value);
+        }
+
+        public void Write(string file, string text)
+        {
+            File.WriteAllText(Path.Combine(Folder, file), text);
+        }
+
+        /// <summary>Runs the host with these commands and answers what it printed.</summary>
+        public string Run(params string[] commands)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll") + "\" \"" + Folder + "\"")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            using (Process host = Process.Start(start))
+            {
+                host.StandardInput.Write(string.Join("\n", commands) + "\n");
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd() + host.StandardError.ReadToEnd();
+                if (!host.WaitForExit(120000))
+                    host.Kill();
+                Assert.DoesNotContain("unhandled exception", output);
+                return output;
+            }
+        }
+
+        /// <summary>The lines the host printed for the last "show" in the output.</summary>
+        public static string LastScreen(string output)
+        {
+            int show = output.LastIndexOf("> show");
+            string screen = output.Substring(show);
+            int next = screen.IndexOf("\n> ", 1);
+            return next < 0 ? screen : screen.Substring(0, next);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
