@@ -7,15 +7,6 @@ namespace Tests
     {
         private const string Guid = "{6B29FC40-CA47-1067-B31D-00DD010662DA}";
 
-        /// <summary>The sample handset with the network profile pivot alone, so it is selected.</summary>
-        private static Phone NetworkProfileOnly()
-        {
-            Phone phone = new Phone();
-            phone.Set("PivotWifi", 0);
-            phone.Set("PivotCall", 0);
-            return phone;
-        }
-
         private static string[] Names(Phone phone, string kind)
         {
             return phone.State.GetProfileNames(kind);
@@ -24,7 +15,7 @@ namespace Tests
         [Fact]
         public void AccessPointButtonReadsEditWithProfilesAndAddWithout()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 Assert.Contains("Button EditAPN \"Edit\"", phone.Run("show"));
                 phone.Write("provisioning.ini", "");
@@ -35,7 +26,7 @@ namespace Tests
         [Fact]
         public void ApnListShowsEveryProfileTypedAndAnEmptyStoreAsksToRetry()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string screen = Phone.LastScreen(phone.Run("tap EditAPN", "show"));
                 Assert.Contains("[0]\n          TextBlock \"internet\"\n          TextBlock \"Internet\"", screen);
@@ -55,7 +46,7 @@ namespace Tests
         [Fact]
         public void ChosenProfileOpensFilledWithItsProxyAndMmsAndAGuidProfileIsReadOnly()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string screen = Phone.LastScreen(phone.Run("tap EditAPN", "select listBoxGPRSSettings 1", "wait 300", "show"));
                 Assert.Contains("page /page_profile/GPRSConnEdit.xaml?IsReadOnlyMode=1", screen);
@@ -83,7 +74,7 @@ namespace Tests
         [Fact]
         public void EachInvalidInputShowsItsMessageAndSavesNothing()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string before = System.IO.File.ReadAllText(System.IO.Path.Combine(phone.Folder, "provisioning.ini"));
                 string name65 = new string('n', 65), long17 = new string('u', 17);
@@ -126,7 +117,7 @@ namespace Tests
         [Fact]
         public void SavingARenamedProfileReplacesItDeletesItsOldProxyAndTheListShowsIt()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string output = phone.Run("tap EditAPN", "select listBoxGPRSSettings 1", "wait 300",
                     "type EditConName mms2", "type APNEdit mms2.example.com", "appbar Done", "wait 300", "show");
@@ -148,7 +139,7 @@ namespace Tests
         [Fact]
         public void AddingSavesTheProfileItsProxyAndMmsAndAnExistingNameAsksToOverwrite()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string output = phone.Run("tap EditAPN", "appbar Add", "show",
                     "type EditConName internet", "type APNEdit other.apn", "answer cancel", "appbar Done", "show",
@@ -175,7 +166,7 @@ namespace Tests
         [Fact]
         public void DeletingNeedsACheckedProfileAndRemovesTheCheckedOnes()
         {
-            using (Phone phone = NetworkProfileOnly())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
                 string output = phone.Run("tap EditAPN", "appbar Delete", "show", "appbar Delete",
                     "check listBoxGPRSConnections/0", "check listBoxGPRSConnections/2", "appbar Delete", "wait 300", "show");

@@ -26,6 +26,15 @@ namespace Tests
 
         public string Folder { get; private set; }
 
+        /// <summary>The sample handset with the network profile pivot alone, so it is selected.</summary>
+        public static Phone NetworkProfileOnly()
+        {
+            Phone phone = new Phone();
+            phone.Set("PivotWifi", 0);
+            phone.Set("PivotCall", 0);
+            return phone;
+        }
+
         /// <summary>The handset state as it stands in the folder now; changes write through.</summary>
         public Handset.Device State
         {
@@ -46,6 +55,21 @@ namespace Tests
         public void Set(string name, uint value)
         {
             State.SetDword(HKLM, WirelessManagerKey, name, value);
+        }
+
+        public void Set(string name, string value)
+        {
+            State.SetString(HKLM, WirelessManagerKey, name, value);
+        }
+
+        public uint Dword(string name)
+        {
+            return State.GetDword(HKLM, WirelessManagerKey, name);
+        }
+
+        public string Text(string name)
+        {
+            return State.GetString(HKLM, WirelessManagerKey, name);
         }
 
         public void Write(string file, string text)

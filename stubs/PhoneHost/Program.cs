@@ -370,7 +370,8 @@ namespace PhoneHost
                 ItemsControl list = (ItemsControl)element;
                 for (int i = 0; i < list.Items.Count; i++)
                 {
-                    Console.WriteLine(new string(' ', depth * 2) + "[" + i + "]");
+                    bool selected = list is Selector && ((Selector)list).SelectedIndex == i;
+                    Console.WriteLine(new string(' ', depth * 2) + "[" + i + "]" + (selected ? " [selected]" : ""));
                     DependencyObject container = list.ItemContainerGenerator.ContainerFromIndex(i);
                     if (container is ContentControl && !(((ContentControl)container).Content is UIElement) && VisualTreeHelper.GetChildrenCount(container) == 0)
                         Console.WriteLine(new string(' ', depth * 2 + 2) + Convert.ToString(((ContentControl)container).Content));
