@@ -71,10 +71,9 @@ namespace WirelessManager
             // keeps Equals from being called on null.
             if (this.NavigationContext.QueryString.TryGetValue("DefaultPivot", out doProcessFromTileFlip) && doProcessFromTileFlip.Equals("PivotItemCall"))
             {
-                // Index 1 assumes the Wi-Fi pivot has already been removed in
-                // SetApplicationCondition, so the call pivot sits at index 1 only while the call
-                // pivot is still present.
-                PivotWirelessManager.SelectedIndex = 1;
+                // The call pivot itself is selected, as the pivots before it may have been removed
+                // in SetApplicationCondition.
+                PivotWirelessManager.SelectedItem = PivotItemCall;
             }
         }
 
