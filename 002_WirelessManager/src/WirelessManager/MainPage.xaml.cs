@@ -265,10 +265,16 @@ namespace WirelessManager
                 PivotItemCall.IsEnabled = false;
                 PivotItemNetworkProfile.IsEnabled = false;
             }
-            // The Wi-Fi pivot is always removed here, whatever the registry value, so the Wi-Fi
-            // handlers run only if the item is added back.
-            PivotItem r_Item = PivotItemWifi;
-            PivotWirelessManager.Items.Remove(r_Item);
+            // PivotWifi
+            uint m_dwPivotWifi = 0;
+            // The Wi-Fi pivot is kept only when PivotWifi is exactly 1.
+            m_dwPivotWifi = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "PivotWifi");
+            Console.WriteLine("[WMGR] MainPage : REG_szPivotWifi : {0}", m_dwPivotWifi);
+            if (m_dwPivotWifi != 1)
+            {
+                PivotItem r_Item = PivotItemWifi;
+                PivotWirelessManager.Items.Remove(r_Item);
+            }
 
             // PivotCall
             uint m_dwPivotCall = 0;
