@@ -243,11 +243,11 @@ namespace Tests
 
             Shell.Click(button);
             Ui(() => { }, 300);
-            Assert.Equal((Visibility.Visible, 144.0, Visibility.Collapsed), (list.Visibility, list.Height, button.Visibility));
+            Assert.Equal((Visibility.Visible, 144.0, 192.0), (list.Visibility, list.Height, combo.ActualHeight));
             Shell.Run(() => list.SelectedIndex = 2);
             Shell.Touch((UIElement)list.ItemContainerGenerator.ContainerFromIndex(2));
             Ui(() => { }, 300);
-            Assert.Equal((Visibility.Collapsed, Visibility.Visible, "Wi-Fi"), (list.Visibility, button.Visibility, button.Content));
+            Assert.Equal((Visibility.Collapsed, 48.0, "Wi-Fi"), (list.Visibility, combo.ActualHeight, button.Content));
             Assert.Equal(new object[] { "Wi-Fi" }, chosen);
 
             Ui(() => combo.ItemsSource = null, 0);

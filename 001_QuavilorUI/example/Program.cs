@@ -74,11 +74,11 @@ Ui(() => combo.ItemsSource = new[] { "GPRS", "MMS", "Wi-Fi" });
 Say("L4 ItemsSource: {0} items, shows \"{1}\", SelectionChanged raised {2} time(s)", list.Items.Count, button.Content, changed);
 Shell.Click(button);
 Shell.Pump(300);
-Say("L4 button tapped: list {0} and {1} high, button {2}", list.Visibility, list.Height, button.Visibility);
+Say("L4 button tapped: list {0} and {1} high, the combo {2} high", list.Visibility, list.Height, combo.ActualHeight);
 Shell.Run(() => list.SelectedIndex = 2);
 Shell.Touch((UIElement)list.ItemContainerGenerator.ContainerFromIndex(2));
 Shell.Pump(300);
-Say("L4 item 2 chosen: list {0}, button {1} shows \"{2}\", SelectionChanged raised {3} time(s)", list.Visibility, button.Visibility, button.Content, changed);
+Say("L4 item 2 chosen: list {0}, the combo {1} high, button shows \"{2}\", SelectionChanged raised {3} time(s)", list.Visibility, combo.ActualHeight, button.Content, changed);
 
 // L5: the image button under the dark theme.
 ImageButton imageButton = new ImageButton();
