@@ -28,7 +28,7 @@ namespace Tests
         {
             using (Phone phone = Phone.NetworkProfileOnly())
             {
-                string screen = Phone.LastScreen(phone.Run("tap EditAPN", "show"));
+                string screen = Phone.LastScreen(phone.Run("tap EditAPN", "wait 300", "show"));
                 Assert.Contains("[0]\n          TextBlock \"internet\"\n          TextBlock \"Internet\"", screen);
                 Assert.Contains("[1]\n          TextBlock \"mms\"\n          TextBlock \"MMS\"", screen);
                 Assert.Contains("[2]\n          TextBlock \"" + Guid + "\"\n          TextBlock \"Other\"", screen);
@@ -48,7 +48,7 @@ namespace Tests
         {
             using (Phone phone = Phone.NetworkProfileOnly())
             {
-                string screen = Phone.LastScreen(phone.Run("tap EditAPN", "select listBoxGPRSSettings 1", "wait 300", "show"));
+                string screen = Phone.LastScreen(phone.Run("tap EditAPN", "wait 300", "select listBoxGPRSSettings 1", "wait 300", "show"));
                 Assert.Contains("page /page_profile/GPRSConnEdit.xaml?IsReadOnlyMode=1", screen);
                 Assert.Contains("TextBox EditConName \"mms\"", screen);
                 Assert.Contains("ListPicker listpickerProfileCategory \"Profile type\": MMS", screen);
@@ -61,7 +61,7 @@ namespace Tests
                 Assert.Contains("TextBox EditProxyAddress \"10.0.0.1\"", screen);
                 Assert.Contains("TextBox EditProxyPort \"8080\"", screen);
 
-                string output = phone.Run("tap EditAPN", "select listBoxGPRSSettings 2", "wait 300", "show");
+                string output = phone.Run("tap EditAPN", "wait 300", "select listBoxGPRSSettings 2", "wait 300", "show");
                 Assert.Contains("MessageBox \"Can not edit this profile\": This global profile can not be edited.", output);
                 screen = Phone.LastScreen(output);
                 Assert.Contains("TextBox EditConName \"" + Guid + "\" [read-only]", screen);
@@ -78,7 +78,7 @@ namespace Tests
             {
                 string before = System.IO.File.ReadAllText(System.IO.Path.Combine(phone.Folder, "provisioning.ini"));
                 string name65 = new string('n', 65), long17 = new string('u', 17);
-                string output = phone.Run("tap EditAPN", "appbar Add", "select listpickerProfileCategory 1",
+                string output = phone.Run("tap EditAPN", "wait 300", "appbar Add", "select listpickerProfileCategory 1",
                     "appbar Done",
                     "type EditConName " + name65, "type APNEdit apn", "appbar Done",
                     "type EditConName bad!name", "appbar Done",
@@ -119,7 +119,7 @@ namespace Tests
         {
             using (Phone phone = Phone.NetworkProfileOnly())
             {
-                string output = phone.Run("tap EditAPN", "select listBoxGPRSSettings 1", "wait 300",
+                string output = phone.Run("tap EditAPN", "wait 300", "select listBoxGPRSSettings 1", "wait 300",
                     "type EditConName mms2", "type APNEdit mms2.example.com", "appbar Done", "wait 300", "show");
                 Assert.Contains("MessageBox \"\": Succeeded in registering a new global APN", output);
                 string screen = Phone.LastScreen(output);
@@ -141,7 +141,7 @@ namespace Tests
         {
             using (Phone phone = Phone.NetworkProfileOnly())
             {
-                string output = phone.Run("tap EditAPN", "appbar Add", "show",
+                string output = phone.Run("tap EditAPN", "wait 300", "appbar Add", "show",
                     "type EditConName internet", "type APNEdit other.apn", "answer cancel", "appbar Done", "show",
                     "select listpickerProfileCategory 1", "type EditConName newmms", "type APNEdit new.apn",
                     "type EditMMSC http://new.mmsc", "type EditProxyAddress 1.2.3.4", "type EditProxyPort 80", "appbar Done");
@@ -157,7 +157,7 @@ namespace Tests
                 Assert.Equal("http://new.mmsc", state.GetProfileValue("MMS", "newmmsMMS", "MMSC"));
                 Assert.Equal("newmms-PROXY", state.GetProfileValue("MMS", "newmmsMMS", "Proxy"));
 
-                phone.Run("tap EditAPN", "appbar Add", "type EditConName internet", "type APNEdit other.apn", "appbar Done");
+                phone.Run("tap EditAPN", "wait 300", "appbar Add", "type EditConName internet", "type APNEdit other.apn", "appbar Done");
                 Assert.Equal("other.apn", phone.State.GetProfileValue("GPRS", "internet", "APN"));
                 Assert.Equal("1", phone.State.GetProfileValue("GPRS", "internet", "AlwaysOn"));
             }
@@ -168,7 +168,7 @@ namespace Tests
         {
             using (Phone phone = Phone.NetworkProfileOnly())
             {
-                string output = phone.Run("tap EditAPN", "appbar Delete", "show", "appbar Delete",
+                string output = phone.Run("tap EditAPN", "wait 300", "appbar Delete", "show", "appbar Delete",
                     "check listBoxGPRSConnections/0", "check listBoxGPRSConnections/2", "appbar Delete", "wait 300", "show");
                 Assert.Contains("[2]\n          CheckBox \"" + Guid + "\" [ ]", output);
                 Assert.Contains("MessageBox \"\": No Profile Selected!", output);

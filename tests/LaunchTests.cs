@@ -21,7 +21,7 @@ namespace Tests
                 phone.Set("AutomaticApnOn", 2);
                 string screen = Phone.LastScreen(phone.Run("show"));
                 Assert.Contains("page /MainPage.xaml (back stack 0)", screen);
-                Assert.Contains("Pivot PivotWirelessManager \"WIRELESS MANAGER\": [call] network profile", screen);
+                Assert.Contains("Pivot PivotWirelessManager \"WIRELESS MANAGER\": [wi-fi] call network profile", screen);
                 Assert.Equal(0u, phone.State.GetDword(Phone.HKLM, Phone.WirelessManagerKey, "AutomaticApnOn"));
             }
         }
@@ -33,11 +33,12 @@ namespace Tests
             {
                 phone.Set("WirelessManagerOn", 0);
                 string screen = Phone.LastScreen(phone.Run("show"));
-                Assert.Contains("[call] (disabled) network profile (disabled)", screen);
-                Assert.Contains("TextBlock \"Call forwarding\" [disabled]", screen);
+                Assert.Contains("[wi-fi] (disabled) call (disabled) network profile (disabled)", screen);
+                Assert.Contains("Button EditIp \"edit IP\" [disabled]", screen);
             }
             using (Phone phone = new Phone())
             {
+                phone.Set("PivotWifi", 0);
                 phone.Set("PivotCall", 0);
                 phone.Set("ApnAutomaticApnUI", 0);
                 phone.Set("ApnActiveApnUI", 0);
@@ -52,7 +53,7 @@ namespace Tests
             {
                 phone.Set("PivotApn", 0);
                 string screen = Phone.LastScreen(phone.Run("show"));
-                Assert.Contains("\"WIRELESS MANAGER\": [call]\n", screen);
+                Assert.Contains("\"WIRELESS MANAGER\": [wi-fi] call\n", screen);
             }
         }
     }

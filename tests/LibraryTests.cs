@@ -23,11 +23,17 @@ namespace Tests
     [Collection("UI loop")]
     public class LibraryTests
     {
-        private static readonly List<Exception> errors = new List<Exception>();
+        private static readonly List<string> errors = new List<string>();
 
         static LibraryTests()
         {
-            new Application().UnhandledException += (s, e) => errors.Add(e.ExceptionObject);
+            new Application();
+            // What the UI loop could not handle shows on the screen, whichever Application is current.
+            Shell.Screen = line =>
+            {
+                if (line.StartsWith("unhandled exception"))
+                    errors.Add(line);
+            };
         }
 
         /// <summary>Runs the action on the UI loop, lets it run for a while, and fails on anything thrown there.</summary>
@@ -35,7 +41,7 @@ namespace Tests
         {
             Shell.Run(action);
             Shell.Pump(milliseconds);
-            Exception[] thrown = errors.ToArray();
+            string[] thrown = errors.ToArray();
             errors.Clear();
             Assert.Empty(thrown);
         }

@@ -18,7 +18,7 @@ namespace Tests
                 // A new static address shows on the pivot within the 2 s refresh after going back.
                 string output = phone.Run("tap EditIp", "uncheck CheckBoxDhcpmode", "type TextBoxWifiIp 10.1.2.3",
                     "type TextBoxWifiSubnet 255.0.0.0", "type TextBoxWifiGateway 10.0.0.1", "type TextBoxWifiDNS 10.0.0.2",
-                    "appbar Done", "wait 2500", "show");
+                    "appbar Done", "wait 3000", "show");
                 Assert.Contains("TextBlock TextBlockWifiIp \"10.1.2.3\"", Phone.LastScreen(output));
 
                 phone.State.SetSetting("wifi", "Status", "2");

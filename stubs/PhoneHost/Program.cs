@@ -24,7 +24,7 @@ namespace PhoneHost
     public static class Program
     {
         /// <summary>How long the UI loop runs after each command.</summary>
-        private const int Settle = 300;
+        private const int Settle = 250;
 
         public static int Main(string[] args)
         {

@@ -88,7 +88,7 @@ namespace System.Windows.Threading
             TimeSpan deadline = clock.Elapsed + duration;
             while (!Stopping)
             {
-                RunPending();
+                RunPending(deadline);
                 if (Stopping)
                     break;
                 TimeSpan now = clock.Elapsed;
@@ -108,7 +108,8 @@ namespace System.Windows.Threading
             }
         }
 
-        private void RunPending()
+        /// <summary>Runs the queued work and the timers due by now, but none due after <paramref name="deadline"/>.</summary>
+        private void RunPending(TimeSpan deadline)
         {
             while (!Stopping)
             {
@@ -120,8 +121,9 @@ namespace System.Windows.Threading
                     else
                     {
                         Scheduled next = null;
+                        TimeSpan limit = clock.Elapsed < deadline ? clock.Elapsed : deadline;
                         foreach (Scheduled item in timers)
-                            if (item.Due <= clock.Elapsed && (next == null || item.Due < next.Due || (item.Due == next.Due && item.Order < next.Order)))
+                            if (item.Due <= limit && (next == null || item.Due < next.Due || (item.Due == next.Due && item.Order < next.Order)))
                                 next = item;
                         if (next != null)
                         {
