@@ -307,72 +307,42 @@ namespace System.Windows.Media.Animation
         }
     }
 
-    public abstract class DoubleKeyFrame : DependencyObject
+    /// <summary>A key frame: the value an animation reaches at a key time.</summary>
+    public abstract class KeyFrame : DependencyObject
     {
         public KeyTime KeyTime { get; set; }
+        internal abstract object Reached { get; }
+    }
+
+    public abstract class DoubleKeyFrame : KeyFrame
+    {
         public double Value { get; set; }
+        internal override object Reached { get { return Value; } }
     }
 
     public sealed class LinearDoubleKeyFrame : DoubleKeyFrame { }
     public sealed class DiscreteDoubleKeyFrame : DoubleKeyFrame { }
     public sealed class EasingDoubleKeyFrame : DoubleKeyFrame { public IEasingFunction EasingFunction { get; set; } }
 
-    [ContentProperty("KeyFrames")]
-    public sealed class DoubleAnimationUsingKeyFrames : Timeline
-    {
-        public DoubleAnimationUsingKeyFrames()
-        {
-            KeyFrames = new Collection<DoubleKeyFrame>();
-        }
-
-        public Collection<DoubleKeyFrame> KeyFrames { get; private set; }
-
-        internal override TimeSpan Length
-        {
-            get { return Last == null ? TimeSpan.Zero : Last.KeyTime.TimeSpan; }
-        }
-
-        internal override bool HasFinalValue
-        {
-            get { return Last != null; }
-        }
-
-        internal override object FinalValue
-        {
-            get { return Last.Value; }
-        }
-
-        private DoubleKeyFrame Last
-        {
-            get
-            {
-                DoubleKeyFrame last = null;
-                foreach (DoubleKeyFrame frame in KeyFrames)
-                    if (last == null || frame.KeyTime.TimeSpan >= last.KeyTime.TimeSpan)
-                        last = frame;
-                return last;
-            }
-        }
-    }
-
     [ContentProperty("Value")]
-    public abstract class ObjectKeyFrame : DependencyObject
+    public abstract class ObjectKeyFrame : KeyFrame
     {
-        public KeyTime KeyTime { get; set; }
         public object Value { get; set; }
+        internal override object Reached { get { return Value; } }
     }
 
     public sealed class DiscreteObjectKeyFrame : ObjectKeyFrame { }
 
+    /// <summary>An animation through key frames: it lasts until the latest key time and ends at that frame's value.</summary>
     [ContentProperty("KeyFrames")]
-    public sealed class ObjectAnimationUsingKeyFrames : Timeline
+    public abstract class KeyFrameAnimation<TFrame> : Timeline where TFrame : KeyFrame
     {
-        public ObjectAnimationUsingKeyFrames()
+        protected KeyFrameAnimation()
         {
-            KeyFrames = new Collection<ObjectKeyFrame>();
+            KeyFrames = new Collection<TFrame>();
         }
 
-        public Collection<ObjectKeyFrame> KeyFrames { get; private set; }
+        public Collection<TFrame> KeyFrames { get; private set; }
 
         internal override TimeSpan Length
         {
@@ -386,19 +356,22 @@ namespace System.Windows.Media.Animation
 
         internal override object FinalValue
         {
-            get { return Last.Value; }
+            get { return Last.Reached; }
         }
 
-        private ObjectKeyFrame Last
+        private TFrame Last
         {
             get
             {
-                ObjectKeyFrame last = null;
-                foreach (ObjectKeyFrame frame in KeyFrames)
+                TFrame last = null;
+                foreach (TFrame frame in KeyFrames)
                     if (last == null || frame.KeyTime.TimeSpan >= last.KeyTime.TimeSpan)
                         last = frame;
                 return last;
             }
         }
     }
+
+    public sealed class DoubleAnimationUsingKeyFrames : KeyFrameAnimation<DoubleKeyFrame> { }
+    public sealed class ObjectAnimationUsingKeyFrames : KeyFrameAnimation<ObjectKeyFrame> { }
 }
