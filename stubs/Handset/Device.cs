@@ -42,6 +42,21 @@ namespace Handset
             get { return current; }
         }
 
+        /// <summary>
+        /// The loaded device, for the native proxies; throws until Load.
+        /// </summary>
+        public static Device Loaded
+        {
+            get
+            {
+                if (current == null)
+                {
+                    throw new InvalidOperationException("No handset: call Handset.Device.Load(folder) first.");
+                }
+                return current;
+            }
+        }
+
         public string Folder { get; private set; }
 
         public string DeviceName

@@ -100,11 +100,6 @@ namespace System.Windows
                 groups[obj] = list = new Collection<VisualStateGroup>();
             return list;
         }
-
-        public static bool GoToState(Controls.Control control, string stateName, bool useTransitions)
-        {
-            return true;
-        }
     }
 
     [ContentProperty("States")]

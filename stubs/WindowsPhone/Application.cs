@@ -228,7 +228,6 @@ namespace System.Windows.Interop
     public sealed class Settings
     {
         public bool EnableFrameRateCounter { get; set; }
-        public bool EnableRedrawRegions { get; set; }
     }
 
     public sealed class SilverlightHost

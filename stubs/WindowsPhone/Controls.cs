@@ -81,11 +81,6 @@ namespace System.Windows.Controls
         {
         }
 
-        protected DependencyObject GetTemplateChild(string childName)
-        {
-            return TemplateRoot == null ? null : TemplateRoot.FindName(childName) as DependencyObject;
-        }
-
         internal virtual FrameworkElement BuildDefaultTemplate()
         {
             return null;
@@ -285,8 +280,6 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
         public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
-        public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-        public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
 
         public Grid()
         {
@@ -298,11 +291,7 @@ namespace System.Windows.Controls
         public Collection<ColumnDefinition> ColumnDefinitions { get; private set; }
 
         public static void SetRow(FrameworkElement element, int value) { element.SetValue(RowProperty, value); }
-        public static int GetRow(FrameworkElement element) { return (int)element.GetValue(RowProperty); }
         public static void SetColumn(FrameworkElement element, int value) { element.SetValue(ColumnProperty, value); }
-        public static int GetColumn(FrameworkElement element) { return (int)element.GetValue(ColumnProperty); }
-        public static void SetRowSpan(FrameworkElement element, int value) { element.SetValue(RowSpanProperty, value); }
-        public static void SetColumnSpan(FrameworkElement element, int value) { element.SetValue(ColumnSpanProperty, value); }
     }
 
     [ContentProperty("Child")]

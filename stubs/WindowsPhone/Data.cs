@@ -68,7 +68,6 @@ namespace System.Windows.Data
         }
 
         public Binding ParentBinding { get; private set; }
-        public object DataItem { get; private set; }
 
         /// <summary>True while the binding itself sets the target, so the value is not written back.</summary>
         internal bool Updating { get; private set; }
@@ -77,7 +76,6 @@ namespace System.Windows.Data
         {
             Detach();
             object source = ResolveSource();
-            DataItem = source;
             if (source == null)
                 return;
             string path = ParentBinding.Path == null ? "" : ParentBinding.Path.Path;

@@ -193,11 +193,6 @@ namespace System.Windows
             Changed(dp, old, GetValue(dp));
         }
 
-        internal bool HasLocalValue(DependencyProperty dp)
-        {
-            return local.ContainsKey(dp);
-        }
-
         internal void Changed(DependencyProperty dp, object oldValue, object newValue)
         {
             if (Equals(oldValue, newValue))

@@ -48,11 +48,6 @@ namespace System.Windows.Threading
             return new DispatcherOperation();
         }
 
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
         /// <summary>Runs now on the UI thread, else queues.</summary>
         internal void Invoke(Action a)
         {

@@ -104,10 +104,6 @@ namespace System.Windows.Navigation
             return frame.RemoveBackEntry();
         }
 
-        public void StopLoading()
-        {
-        }
-
         internal void RaiseNavigated(NavigationEventArgs e)
         {
             if (Navigated != null)
@@ -569,15 +565,11 @@ namespace Microsoft.Phone.Shell
         public ApplicationBar()
         {
             Buttons = new List<object>();
-            MenuItems = new List<object>();
             IsVisible = true;
-            IsMenuEnabled = true;
         }
 
         public IList Buttons { get; private set; }
-        public IList MenuItems { get; private set; }
         public bool IsVisible { get; set; }
-        public bool IsMenuEnabled { get; set; }
         public double Opacity { get; set; }
     }
 
@@ -593,10 +585,7 @@ namespace Microsoft.Phone.Shell
     public class ClosingEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
 
-    public class ActivatedEventArgs : EventArgs
-    {
-        public bool IsApplicationInstancePreserved { get; internal set; }
-    }
+    public class ActivatedEventArgs : EventArgs { }
 
     /// <summary>Declared in App.xaml; the shell raises its lifetime events.</summary>
     public class PhoneApplicationService
@@ -616,7 +605,6 @@ namespace Microsoft.Phone.Shell
 
         public IDictionary<string, object> State { get; private set; }
         public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IdleDetectionMode ApplicationIdleDetectionMode { get; set; }
 
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;
@@ -624,7 +612,7 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<ClosingEventArgs> Closing;
 
         internal void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
-        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
+        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs()); }
         internal void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
         internal void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
     }

@@ -8,15 +8,7 @@ namespace Quavilor.Phone.Native
     {
         private static global::Handset.Device Current
         {
-            get
-            {
-                global::Handset.Device device = global::Handset.Device.Current;
-                if (device == null)
-                {
-                    throw new InvalidOperationException("No handset: call Handset.Device.Load(folder) first.");
-                }
-                return device;
-            }
+            get { return global::Handset.Device.Loaded; }
         }
 
         public void GetProxyVersion(out uint version)

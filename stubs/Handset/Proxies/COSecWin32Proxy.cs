@@ -1,22 +1,12 @@
 // Stand-in for the handset: the native proxy's Win32 class (registry, files, LaunchExe), answered
 // by the handset stand-in (Handset.Device.Current). Compiled into the app, not into Handset.
-using System;
-
 namespace Quavilor.Phone.Native
 {
     public class COSecWin32Proxy : ISecProxyWin32Interface
     {
         private static global::Handset.Device Current
         {
-            get
-            {
-                global::Handset.Device device = global::Handset.Device.Current;
-                if (device == null)
-                {
-                    throw new InvalidOperationException("No handset: call Handset.Device.Load(folder) first.");
-                }
-                return device;
-            }
+            get { return global::Handset.Device.Loaded; }
         }
 
         public void RegistryGetDWORD(uint HKEY, string pwszPath, string valueName, out uint value)
