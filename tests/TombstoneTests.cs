@@ -1,14 +1,7 @@
-using System.Collections.ObjectModel;
-using System.IO.IsolatedStorage;
-using System.Linq;
-using System.Windows.Controls;
-using PhoneStub;
-using WirelessManager;
 using Xunit;
 
 namespace Tests
 {
-    [Collection("UI loop")]
     public class TombstoneTests
     {
         [Fact]
@@ -29,26 +22,48 @@ namespace Tests
         }
 
         [Fact]
-        public void DeactivationStoresTheApnListForTheDeletePage()
+        public void AddPageEndedWhileAwayComesBackFromStorageAndSaves()
         {
-            using (Phone phone = new Phone())
+            using (Phone phone = Phone.NetworkProfileOnly())
             {
-                Handset.Device.Load(phone.Folder);
-                Shell.Run(() => new App());
-                Shell.Navigate(new System.Uri("/page_profile/GPRSProfileList.xaml", System.UriKind.Relative));
-                Shell.Pump(400);
-                Shell.Deactivate();
-                IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
-                Assert.Equal(3, ((ObservableCollection<GPRSConItems>)settings["TS_GPRS_PROFILE_LIST"]).Count);
+                phone.Run("tap EditAPN", "wait 300", "appbar Add", "wait 300", "type EditConName work", "type APNEdit work.apn",
+                    "type EditProxyAddress 10.1.1.1", "type EditProxyPort 8081", "deactivate");
+                string output = phone.Run("show", "appbar Done");
+                string screen = Phone.LastScreen(output);
+                Assert.Contains("page /page_profile/GPRSConnEdit.xaml?bNewRec=1 (back stack 2)", screen);
+                Assert.Contains("TextBox EditConName \"work\"", screen);
+                Assert.Contains("TextBox APNEdit \"work.apn\"", screen);
+                Assert.Contains("TextBox EditProxyPort \"8081\"", screen);
+                Assert.Equal("work.apn", phone.State.GetProfileValue("GPRS", "work", "APN"));
+                Assert.Equal("8081", phone.State.GetProfileValue("PROXY", "work-PROXY", "Port"));
+            }
+        }
 
-                // Ended while away: the list in memory is empty again when the app comes back.
-                GPRSProfileList.GPRSSettingsList = new ObservableCollection<GPRSConItems>();
-                Shell.Navigate(new System.Uri("/page_profile/GPRSDelete.xaml", System.UriKind.Relative));
-                Shell.Pump(50);
-                ListBox list = (ListBox)Shell.Page.FindName("listBoxGPRSConnections");
-                Assert.Equal(new[] { "internet", "mms", "{6B29FC40-CA47-1067-B31D-00DD010662DA}" },
-                    list.Items.Cast<GPRSConItems>().Select(i => i.ConnName));
-                Assert.False(settings.Contains("TS_GPRS_PROFILE_LIST"));
+        [Fact]
+        public void DeletePageListsTheStoredApnsWhenTheAppWasEndedWhileAway()
+        {
+            using (Phone phone = Phone.NetworkProfileOnly())
+            {
+                phone.Run("tap EditAPN", "wait 300", "deactivate");
+                phone.Write("provisioning.ini", "");
+                string output = phone.Run("answer cancel", "appbar Delete", "wait 300", "show");
+                Assert.Contains("MessageBox \"No Profile found!\": Registered profile's maximum cound is limited to 6 -> Cancel", output);
+                string screen = Phone.LastScreen(output);
+                Assert.Contains("page /page_profile/GPRSDelete.xaml?fromGprsProfileListPage=1", screen);
+                Assert.Contains("[0]\n          CheckBox \"internet\" [ ]\n        [1]\n          CheckBox \"mms\" [ ]", screen);
+            }
+        }
+
+        [Fact]
+        public void AnotherDeviceNameStartsAfreshThroughTheDeviceCheck()
+        {
+            using (Phone phone = Phone.NetworkProfileOnly())
+            {
+                phone.Run("tap EditAPN", "wait 300", "deactivate");
+                phone.State.SetSetting("device", "DeviceName", "OMNIA7");
+                string output = phone.Run("show");
+                Assert.Contains("MessageBox \"\": Unauthorized usage or sharing are strictly prohibited.", output);
+                Assert.Contains("app exited", output);
             }
         }
     }

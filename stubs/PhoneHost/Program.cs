@@ -1,7 +1,8 @@
 // Stand-in for the phone's shell: a console host. It loads the handset state from a device folder,
 // starts the app as the phone does (App, Launching, the manifest's default page), then reads one
 // command a line from standard input, printing the screen as text. At the end of input (or quit)
-// it raises Closing and saves the handset state into the device folder.
+// it raises Closing and saves the handset state into the device folder; an app that is away then
+// is ended with no Closing, and the next start brings it back (Activated, its pages restored).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -36,15 +37,30 @@ namespace PhoneHost
             Console.OutputEncoding = Encoding.UTF8;
             Handset.Device device = Handset.Device.Load(args[0]);
             Shell.DeviceName = device.DeviceName;
+            Shell.SettingsFile = Path.Combine(args[0], "settings.xml");
+            string tombstone = Path.Combine(args[0], "tombstone.txt");
+            string[] saved = File.Exists(tombstone) ? File.ReadAllLines(tombstone) : new string[0];
+            File.Delete(tombstone);
 
             Assembly assembly = Assembly.Load("WirelessManager");
             Type appType = assembly.GetTypes().First(t => typeof(Application).IsAssignableFrom(t));
             Shell.Run(() => Activator.CreateInstance(appType));
-            Shell.Launch();
-            if (Exited(device))
-                return 0;
-            Shell.Navigate(new Uri("/" + DefaultPage(assembly), UriKind.Relative));
-            Shell.Pump(Settle);
+            if (saved.Length > 1 && saved[0] == device.DeviceName)
+            {
+                // Back from being ended while away: the UI loop first runs after the first command,
+                // so an answer can come before the message boxes the restored pages show.
+                Shell.Activate();
+                foreach (string page in saved.Skip(1))
+                    Shell.Navigate(new Uri(page, UriKind.Relative));
+            }
+            else
+            {
+                Shell.Launch();
+                if (Exited(device))
+                    return 0;
+                Shell.Navigate(new Uri("/" + DefaultPage(assembly), UriKind.Relative));
+                Shell.Pump(Settle);
+            }
 
             string line;
             while (!Exited(device) && (line = Console.ReadLine()) != null)
@@ -74,7 +90,11 @@ namespace PhoneHost
             }
             if (Exited(device))
                 return 0;
-            Shell.Close();
+            if (Shell.Away)
+                File.WriteAllLines(tombstone, new[] { device.DeviceName }.Concat(Shell.Frame.BackStack.Reverse().Select(entry => entry.Source.OriginalString))
+                    .Concat(new[] { Shell.Frame.CurrentSource.OriginalString }));
+            else
+                Shell.Close();
             device.Save();
             return 0;
         }

@@ -4,12 +4,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Resources;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace System.Windows
@@ -258,18 +261,36 @@ namespace System.Windows.Resources
 
 namespace System.IO.IsolatedStorage
 {
-    /// <summary>The application's settings, kept in memory for the run.</summary>
+
+    /// <summary>The application's settings, kept in the shell's settings file across runs.</summary>
     public sealed class IsolatedStorageSettings : Dictionary<string, object>
     {
-        private static readonly IsolatedStorageSettings applicationSettings = new IsolatedStorageSettings();
+        private static IsolatedStorageSettings applicationSettings;
 
         private IsolatedStorageSettings()
         {
         }
 
+        /// <summary>Read from the settings file on the first use in a run.</summary>
         public static IsolatedStorageSettings ApplicationSettings
         {
-            get { return applicationSettings; }
+            get
+            {
+                if (applicationSettings == null)
+                {
+                    applicationSettings = new IsolatedStorageSettings();
+                    string file = PhoneStub.Shell.SettingsFile;
+                    if (file != null && File.Exists(file))
+                    {
+                        XElement root = XElement.Load(file);
+                        Type[] known = root.Elements("type").Select(e => Type.GetType(e.Value, true)).ToArray();
+                        using (XmlReader reader = root.Elements().Last().CreateReader())
+                            foreach (KeyValuePair<string, object> pair in (Dictionary<string, object>)new DataContractSerializer(typeof(Dictionary<string, object>), known).ReadObject(reader))
+                                applicationSettings.Add(pair.Key, pair.Value);
+                    }
+                }
+                return applicationSettings;
+            }
         }
 
         public bool Contains(string key)
@@ -277,8 +298,17 @@ namespace System.IO.IsolatedStorage
             return ContainsKey(key);
         }
 
+        /// <summary>Writes the values with their types to the settings file.</summary>
         public void Save()
         {
+            string file = PhoneStub.Shell.SettingsFile;
+            if (file == null)
+                return;
+            Type[] known = Values.Where(v => v != null).Select(v => v.GetType()).Distinct().ToArray();
+            XElement root = new XElement("settings", known.Select(t => new XElement("type", t.AssemblyQualifiedName)));
+            using (XmlWriter writer = root.CreateWriter())
+                new DataContractSerializer(typeof(Dictionary<string, object>), known).WriteObject(writer, new Dictionary<string, object>(this));
+            root.Save(file);
         }
     }
 }

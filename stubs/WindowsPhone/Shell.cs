@@ -33,6 +33,12 @@ namespace PhoneStub
 
         public static PhoneApplicationFrame Frame { get; internal set; }
 
+        /// <summary>The file IsolatedStorageSettings keeps its values in; none keeps them in memory.</summary>
+        public static string SettingsFile { get; set; }
+
+        /// <summary>True while the app is switched away (from Deactivate to Activate).</summary>
+        public static bool Away { get; private set; }
+
         /// <summary>True once the app asked to end (Game.Exit).</summary>
         public static bool ExitRequested
         {
@@ -98,11 +104,13 @@ namespace PhoneStub
                     Page.NavigatedFrom(new NavigationEventArgs(null, new Uri("app://external/", UriKind.Absolute)));
                 PhoneApplicationService.Current.RaiseDeactivated();
             });
+            Away = true;
         }
 
         /// <summary>Coming back: Activated, then the page's OnNavigatedTo.</summary>
         public static void Activate()
         {
+            Away = false;
             Run(() =>
             {
                 PhoneApplicationService.Current.RaiseActivated();
