@@ -23,21 +23,24 @@ namespace Tests
         }
 
         [Fact]
-        public void RotatingPlaysTheTransitionOfTheTurnAndPressingACallItemSpringsBack()
+        public void RotatingPlaysTheTransitionOfTheTurnAndACallItemShrinksWhilePressed()
         {
             using (Phone phone = new Phone())
             {
                 phone.State.SetDword(Phone.HKLM, @"System\State\Phone", "Status", 0x10);
                 phone.Set("PivotWifi", 0);
                 string output = phone.Run("rotate LandscapeLeft", "wait 200", "rotate Portrait", "wait 200", "rotate LandscapeRight", "wait 200",
-                    "rotate LandscapeLeft", "wait 200", "tap stackPannelForwarding", "wait 300", "show", "menu about", "rotate Portrait");
+                    "rotate LandscapeLeft", "wait 200", "press stackPannelForwarding", "show", "release stackPannelForwarding", "show",
+                    "menu about", "rotate Portrait");
                 string[] turns = { "LandscapeLeft In90Clockwise", "Portrait In90Counterclockwise", "LandscapeRight In180Clockwise", "LandscapeLeft In180Counterclockwise" };
                 foreach (string turn in turns)
                 {
                     string[] pair = turn.Split(' ');
                     Assert.Contains("> rotate " + pair[0] + "\ntransition " + pair[1] + "\n> wait 200\ntransition " + pair[1] + " completed\n", output);
                 }
-                Assert.Contains("StackPanel stackPannelForwarding\n", Phone.LastScreen(output));
+                string[] screens = output.Split("> show");
+                Assert.Contains("StackPanel stackPannelForwarding [opacity 0.3] [scale 0.97]\n", screens[1]);
+                Assert.Contains("StackPanel stackPannelForwarding\n", screens[2]);
                 Assert.Contains("! the page does not turn to Portrait", output);
             }
         }

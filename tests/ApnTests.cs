@@ -7,11 +7,6 @@ namespace Tests
     {
         private const string Guid = "{6B29FC40-CA47-1067-B31D-00DD010662DA}";
 
-        private static string[] Names(Phone phone, string kind)
-        {
-            return phone.State.GetProfileNames(kind);
-        }
-
         [Fact]
         public void AccessPointButtonReadsEditWithProfilesAndAddWithout()
         {
@@ -127,12 +122,11 @@ namespace Tests
                 Assert.Contains("TextBlock \"mms2\"\n          TextBlock \"MMS\"", screen);
                 Assert.DoesNotContain("TextBlock \"mms\"", screen);
 
-                Handset.Device state = phone.State;
-                Assert.Equal(new[] { "internet", Guid, "mms2" }, Names(phone, "GPRS"));
-                Assert.Equal("mms2.example.com", state.GetProfileValue("GPRS", "mms2", "APN"));
-                Assert.Equal("pap", state.GetProfileValue("GPRS", "mms2", "AuthType"));
-                Assert.Equal(new[] { "mms2-PROXY" }, Names(phone, "PROXY"));
-                Assert.Equal("mms2", state.GetProfileValue("MMS", "mms2MMS", "Connection"));
+                Assert.Equal(new[] { "internet", Guid, "mms2" }, phone.ProfileNames("GPRS"));
+                Assert.Equal("mms2.example.com", phone.ProfileValue("GPRS", "mms2", "APN"));
+                Assert.Equal("pap", phone.ProfileValue("GPRS", "mms2", "AuthType"));
+                Assert.Equal(new[] { "mms2-PROXY" }, phone.ProfileNames("PROXY"));
+                Assert.Equal("mms2", phone.ProfileValue("MMS", "mms2MMS", "Connection"));
             }
         }
 
@@ -148,18 +142,17 @@ namespace Tests
                 Assert.Contains("TextBox EditConName \"\"\n", output);
                 Assert.Contains("MessageBox \"Warning\": Overwriting this global profile will create a new local copy of your profile. \\n\\nDo you want to continue? -> Cancel", output);
                 Assert.Contains("page /page_profile/GPRSConnEdit.xaml?bNewRec=1", output.Substring(output.LastIndexOf("> show")));
-                Handset.Device state = phone.State;
-                Assert.Equal("internet.example.com", state.GetProfileValue("GPRS", "internet", "APN"));
-                Assert.Equal("new.apn", state.GetProfileValue("GPRS", "newmms", "APN"));
-                Assert.Equal("0", state.GetProfileValue("GPRS", "newmms", "AlwaysOn"));
-                Assert.Equal("1.2.3.4", state.GetProfileValue("PROXY", "newmms-PROXY", "Address"));
-                Assert.Equal("newmms", state.GetProfileValue("PROXY", "newmms-PROXY", "Connection"));
-                Assert.Equal("http://new.mmsc", state.GetProfileValue("MMS", "newmmsMMS", "MMSC"));
-                Assert.Equal("newmms-PROXY", state.GetProfileValue("MMS", "newmmsMMS", "Proxy"));
+                Assert.Equal("internet.example.com", phone.ProfileValue("GPRS", "internet", "APN"));
+                Assert.Equal("new.apn", phone.ProfileValue("GPRS", "newmms", "APN"));
+                Assert.Equal("0", phone.ProfileValue("GPRS", "newmms", "AlwaysOn"));
+                Assert.Equal("1.2.3.4", phone.ProfileValue("PROXY", "newmms-PROXY", "Address"));
+                Assert.Equal("newmms", phone.ProfileValue("PROXY", "newmms-PROXY", "Connection"));
+                Assert.Equal("http://new.mmsc", phone.ProfileValue("MMS", "newmmsMMS", "MMSC"));
+                Assert.Equal("newmms-PROXY", phone.ProfileValue("MMS", "newmmsMMS", "Proxy"));
 
                 phone.Run("tap EditAPN", "wait 300", "appbar Add", "type EditConName internet", "type APNEdit other.apn", "appbar Done");
-                Assert.Equal("other.apn", phone.State.GetProfileValue("GPRS", "internet", "APN"));
-                Assert.Equal("1", phone.State.GetProfileValue("GPRS", "internet", "AlwaysOn"));
+                Assert.Equal("other.apn", phone.ProfileValue("GPRS", "internet", "APN"));
+                Assert.Equal("1", phone.ProfileValue("GPRS", "internet", "AlwaysOn"));
             }
         }
 
@@ -177,7 +170,7 @@ namespace Tests
                 Assert.Contains("page /page_profile/GPRSProfileList.xaml", screen);
                 Assert.Contains("[0]\n          TextBlock \"mms\"", screen);
                 Assert.DoesNotContain("[1]", screen);
-                Assert.Equal(new[] { "mms" }, Names(phone, "GPRS"));
+                Assert.Equal(new[] { "mms" }, phone.ProfileNames("GPRS"));
             }
         }
     }

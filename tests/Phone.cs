@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -70,6 +71,33 @@ namespace Tests
         public string Text(string name)
         {
             return State.GetString(HKLM, WirelessManagerKey, name);
+        }
+
+        /// <summary>The names of the profiles of one kind (GPRS, PROXY or MMS) in provisioning.ini, in store order.</summary>
+        public string[] ProfileNames(string kind)
+        {
+            return Profiles(kind).Select(p => p.Key).ToArray();
+        }
+
+        /// <summary>A value of a stored profile: null when the profile does not exist, "" when it has no such value.</summary>
+        public string ProfileValue(string kind, string name, string key)
+        {
+            foreach (KeyValuePair<string, List<string[]>> profile in Profiles(kind))
+                if (profile.Key == name)
+                    return profile.Value.Where(pair => pair[0] == key).Select(pair => pair[1]).FirstOrDefault() ?? "";
+            return null;
+        }
+
+        private List<KeyValuePair<string, List<string[]>>> Profiles(string kind)
+        {
+            List<KeyValuePair<string, List<string[]>>> sections = new List<KeyValuePair<string, List<string[]>>>();
+            foreach (string line in File.ReadAllLines(Path.Combine(Folder, "provisioning.ini")).Select(l => l.Trim()))
+                if (line.StartsWith("["))
+                    sections.Add(new KeyValuePair<string, List<string[]>>(line.Trim('[', ']'), new List<string[]>()));
+                else if (sections.Count > 0 && line.Contains("="))
+                    sections[sections.Count - 1].Value.Add(line.Split(new[] { '=' }, 2).Select(part => part.Trim()).ToArray());
+            return sections.Where(s => s.Key.StartsWith(kind + " "))
+                .Select(s => new KeyValuePair<string, List<string[]>>(s.Key.Substring(kind.Length + 1), s.Value)).ToList();
         }
 
         public void Write(string file, string text)

@@ -34,8 +34,8 @@ namespace Tests
                 Assert.Contains("TextBox EditConName \"work\"", screen);
                 Assert.Contains("TextBox APNEdit \"work.apn\"", screen);
                 Assert.Contains("TextBox EditProxyPort \"8081\"", screen);
-                Assert.Equal("work.apn", phone.State.GetProfileValue("GPRS", "work", "APN"));
-                Assert.Equal("8081", phone.State.GetProfileValue("PROXY", "work-PROXY", "Port"));
+                Assert.Equal("work.apn", phone.ProfileValue("GPRS", "work", "APN"));
+                Assert.Equal("8081", phone.ProfileValue("PROXY", "work-PROXY", "Port"));
             }
         }
 

@@ -17,10 +17,7 @@ namespace Handset
     /// </summary>
     public partial class Device
     {
-        public const uint HKEY_CLASSES_ROOT = 0x80000000;
-        public const uint HKEY_CURRENT_USER = 0x80000001;
         public const uint HKEY_LOCAL_MACHINE = 0x80000002;
-        public const uint HKEY_USERS = 0x80000003;
 
         private static volatile Device current;
 
@@ -32,14 +29,6 @@ namespace Handset
 
         private Device()
         {
-        }
-
-        /// <summary>
-        /// The loaded device; null until Load.
-        /// </summary>
-        public static Device Current
-        {
-            get { return current; }
         }
 
         /// <summary>
@@ -227,30 +216,6 @@ namespace Handset
         private IniFile.Section FindProfile(string kind, string name)
         {
             return provisioning.Sections.FirstOrDefault(s => string.Equals(ProfileName(s, kind), name, StringComparison.OrdinalIgnoreCase));
-        }
-
-        /// <summary>
-        /// The names of the stored profiles of one kind (GPRS, PROXY or MMS), in store order.
-        /// </summary>
-        public string[] GetProfileNames(string kind)
-        {
-            lock (sync)
-            {
-                return Profiles(kind).Select(s => ProfileName(s, kind)).ToArray();
-            }
-        }
-
-        /// <summary>
-        /// A value of a stored profile, e.g. GetProfileValue("GPRS", "internet", "APN"); null when
-        /// the profile does not exist, "" when it has no such value.
-        /// </summary>
-        public string GetProfileValue(string kind, string name, string key)
-        {
-            lock (sync)
-            {
-                IniFile.Section section = FindProfile(kind, name);
-                return section == null ? null : IniFile.Get(section, key) ?? "";
-            }
         }
 
         private void PutProfile(string kind, string name, string[] keys, string[] values)

@@ -45,33 +45,18 @@ namespace Handset
             imei = GetSetting("device", "IMEI");
         }
 
-        /// <summary>
-        /// Status from [radio] Lock&lt;facility&gt; (0 unlocked, 1 locked).
-        /// </summary>
+        // The locking, barring, mute, IMEI compare, call blocker, device-specific and cell broadcast
+        // calls are reached by nothing in the app: they answer the radio result and zero or empty.
         public void GetLockingStatus(uint facility, out uint status, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                status = result == 1 ? (uint)GetNumber("radio", "Lock" + facility, 0) : 0;
-            }
+            status = 0;
+            result = RadioResult;
         }
 
-        /// <summary>
-        /// No state is passed in, so the facility's lock is turned over; status is the new state.
-        /// </summary>
         public void SetLockingStatus(uint facility, string password, out uint status, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                status = (uint)GetNumber("radio", "Lock" + facility, 0);
-                if (result == 1)
-                {
-                    status = status == 0 ? 1u : 0u;
-                    SetSetting("radio", "Lock" + facility, status.ToString());
-                }
-            }
+            status = 0;
+            result = RadioResult;
         }
 
         /// <summary>
@@ -171,46 +156,29 @@ namespace Handset
 
         public void RIL_Devspecific2DWORD(uint command, out uint param1, out uint param2, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                param1 = (uint)GetNumber("radio", "Devspecific" + command + "Param1", 0);
-                param2 = (uint)GetNumber("radio", "Devspecific" + command + "Param2", 0);
-            }
+            param1 = 0;
+            param2 = 0;
+            result = RadioResult;
         }
 
-        /// <summary>
-        /// [radio] Barring&lt;type&gt; (1 off, 2 on; default 1).
-        /// </summary>
         public void GetCallBarringStatus(uint type, uint infoClass, string password, out uint status, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                status = result == 1 ? (uint)GetNumber("radio", "Barring" + type, 1) : 0;
-            }
+            status = 0;
+            result = RadioResult;
         }
 
         public void SetCallBarringStatus(uint type, uint infoClass, string password, uint status, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                if (result == 1)
-                {
-                    SetSetting("radio", "Barring" + type, status.ToString());
-                }
-            }
+            result = RadioResult;
         }
 
         public void GetAudioMute(out uint enable)
         {
-            enable = (uint)GetNumber("radio", "Mute", 0);
+            enable = 0;
         }
 
         public void SetAudioMute(uint enable)
         {
-            SetSetting("radio", "Mute", enable.ToString());
         }
 
         public void Hangup()
@@ -219,65 +187,25 @@ namespace Handset
 
         public void PerformImeiCompare(out string salesCode, out uint result, out string errorMessage)
         {
-            salesCode = GetSetting("device", "SalesCode");
-            result = 1;
+            salesCode = "";
+            result = RadioResult;
             errorMessage = "";
         }
 
         public void CallBlockerUpdateInfo(string info, uint mode, out uint result)
         {
-            lock (sync)
-            {
-                result = RadioResult;
-                if (result == 1)
-                {
-                    Put("radio", "CallBlocker", info ?? "");
-                    Put("radio", "CallBlockerMode", mode.ToString());
-                    Save();
-                }
-            }
+            result = RadioResult;
         }
 
-        /// <summary>
-        /// The cell broadcast configuration, kept as hex in [radio] CBConfig (a RILCBMSGCONFIG: a
-        /// 16-byte header, then 8 bytes per channel range); none stored gives an empty header.
-        /// </summary>
         public void GetCBConfig(out uint total, out uint size, out byte[] buffer)
         {
-            lock (sync)
-            {
-                string hex = GetSetting("radio", "CBConfig").Trim();
-                try
-                {
-                    buffer = Convert.FromHexString(hex);
-                }
-                catch (FormatException)
-                {
-                    buffer = new byte[0];
-                }
-                if (buffer.Length < 16)
-                {
-                    buffer = new byte[16];
-                    BitConverter.GetBytes(16u).CopyTo(buffer, 0);
-                }
-                size = (uint)buffer.Length;
-                total = (uint)GetNumber("radio", "CBTotal", (buffer.Length - 16) / 8);
-            }
+            total = 0;
+            size = 0;
+            buffer = new byte[0];
         }
 
         public void SetCBConfig(uint total, uint size, byte[] buffer)
         {
-            lock (sync)
-            {
-                byte[] data = buffer ?? new byte[0];
-                if (size < data.Length)
-                {
-                    Array.Resize(ref data, (int)size);
-                }
-                Put("radio", "CBConfig", Convert.ToHexString(data));
-                Put("radio", "CBTotal", total.ToString());
-                Save();
-            }
         }
 
         #endregion

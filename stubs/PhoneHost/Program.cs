@@ -130,6 +130,12 @@ namespace PhoneHost
                 case "tap":
                     Tap(Find(rest));
                     return true;
+                case "press":
+                    Shell.Press(Usable(Find(rest)));
+                    return true;
+                case "release":
+                    Shell.Release(Usable(Find(rest)));
+                    return true;
                 case "type":
                     Type(rest);
                     return true;

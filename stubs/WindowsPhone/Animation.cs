@@ -172,7 +172,6 @@ namespace System.Windows.Media.Animation
     {
         public TimeSpan? BeginTime { get; set; }
         public Duration Duration { get; set; }
-        public bool AutoReverse { get; set; }
 
         public event EventHandler Completed;
 
@@ -220,9 +219,7 @@ namespace System.Windows.Media.Animation
 
         public static void SetTarget(Timeline element, DependencyObject value) { element.Target = value; }
         public static void SetTargetName(Timeline element, string name) { element.TargetName = name; }
-        public static string GetTargetName(Timeline element) { return element.TargetName; }
         public static void SetTargetProperty(Timeline element, PropertyPath path) { element.TargetProperty = path; }
-        public static PropertyPath GetTargetProperty(Timeline element) { return element.TargetProperty; }
 
         internal override TimeSpan Length
         {

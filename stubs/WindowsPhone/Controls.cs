@@ -360,7 +360,6 @@ namespace System.Windows.Controls
 
     public class HyperlinkButton : ButtonBase
     {
-        public Uri NavigateUri { get; set; }
     }
 
     public class CheckBox : ToggleButton

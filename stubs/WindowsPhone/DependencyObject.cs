@@ -161,15 +161,6 @@ namespace System.Windows
             Store(local, dp, value);
         }
 
-        public void ClearValue(DependencyProperty dp)
-        {
-            object old = GetValue(dp);
-            local.Remove(dp);
-            if (Bindings != null)
-                Bindings.Remove(dp);
-            Changed(dp, old, GetValue(dp));
-        }
-
         internal void SetStyleValue(DependencyProperty dp, object value)
         {
             Store(styled, dp, value);

@@ -159,10 +159,25 @@ namespace PhoneStub
         /// <summary>A tap anywhere else: the touch events, each bubbling up from the element.</summary>
         public static void Touch(UIElement element)
         {
+            Press(element);
+            Release(element);
+        }
+
+        /// <summary>The finger put down: the touch's first events.</summary>
+        public static void Press(UIElement element)
+        {
             Run(() =>
             {
                 element.RaiseRouted("ManipulationStarted", new ManipulationStartedEventArgs());
                 element.RaiseRouted("MouseLeftButtonDown", new MouseButtonEventArgs());
+            });
+        }
+
+        /// <summary>The finger lifted: the touch's last events.</summary>
+        public static void Release(UIElement element)
+        {
+            Run(() =>
+            {
                 element.RaiseRouted("MouseLeftButtonUp", new MouseButtonEventArgs());
                 element.RaiseRouted("ManipulationCompleted", new ManipulationCompletedEventArgs());
                 element.RaiseRouted("Tap", new GestureEventArgs());

@@ -1,5 +1,5 @@
 // Stand-in for the handset: the native proxy's connectivity (Wi-Fi) class, answered by the handset
-// stand-in (Handset.Device.Current). Compiled into the app, not into Handset.
+// stand-in (Handset.Device.Loaded). Compiled into the app, not into Handset.
 namespace Quavilor.Phone.Native
 {
     public class COSecCONProxy : ISecProxyCONInterface

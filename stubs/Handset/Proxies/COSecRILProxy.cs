@@ -1,5 +1,5 @@
 // Stand-in for the handset: the native proxy's radio class, answered by the handset stand-in
-// (Handset.Device.Current). Compiled into the app, not into Handset.
+// (Handset.Device.Loaded). Compiled into the app, not into Handset.
 using System;
 
 namespace Quavilor.Phone.Native

@@ -1,5 +1,5 @@
 // Stand-in for the handset: the native proxy's Win32 class (registry, files, LaunchExe), answered
-// by the handset stand-in (Handset.Device.Current). Compiled into the app, not into Handset.
+// by the handset stand-in (Handset.Device.Loaded). Compiled into the app, not into Handset.
 namespace Quavilor.Phone.Native
 {
     public class COSecWin32Proxy : ISecProxyWin32Interface

@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace Quavilor.Phone.Native
 {
     /// <summary>
-    /// COM interface bound by its GUID, for the registry, file and launch calls of Win32. The
-    /// declaration order follows the native vtable.
+    /// COM interface declared as its sibling ISecProxy interfaces are, with the registry, file and
+    /// launch members that Win32 calls.
     /// </summary>
     [Guid("5B1C6F0E-2D4A-4c6e-9F3B-7A8E1D2C4B50")]
     [ComImport]
