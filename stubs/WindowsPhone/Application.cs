@@ -261,7 +261,6 @@ namespace System.Windows.Resources
 
 namespace System.IO.IsolatedStorage
 {
-
     /// <summary>The application's settings, kept in the shell's settings file across runs.</summary>
     public sealed class IsolatedStorageSettings : Dictionary<string, object>
     {
