@@ -66,7 +66,12 @@ namespace System.Windows
         {
             DependencyProperty dp = new DependencyProperty(name, propertyType, ownerType, typeMetadata);
             lock (registered)
+            {
+                // As the platform does, one owner registers a name once.
+                if (registered.Exists(r => r.OwnerType == ownerType && r.Name == name))
+                    throw new ArgumentException("'" + name + "' is already registered by " + ownerType.Name + ".");
                 registered.Add(dp);
+            }
             return dp;
         }
 

@@ -13,13 +13,13 @@ namespace Quavilor.UI.Controls
         /// dark theme is active at the moment of setting.
         /// </summary>
         public static readonly DependencyProperty NormalImageProperty =
-            DependencyProperty.RegisterAttached("NormalImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("NormalImage", typeof(ImageSource), typeof(ImageButton), null);
 
         public static readonly DependencyProperty PressedImageProperty =
-            DependencyProperty.RegisterAttached("PressedImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("PressedImage", typeof(ImageSource), typeof(ImageButton), null);
 
         public static readonly DependencyProperty DisabledImageProperty =
-            DependencyProperty.RegisterAttached("DisabledImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("DisabledImage", typeof(ImageSource), typeof(ImageButton), null);
 
 
         /// <summary>
@@ -28,13 +28,13 @@ namespace Quavilor.UI.Controls
         /// was set.
         /// </summary>
         public static readonly DependencyProperty LightNormalImageProperty =
-            DependencyProperty.RegisterAttached("NormalImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("LightNormalImage", typeof(ImageSource), typeof(ImageButton), null);
 
         public static readonly DependencyProperty LightPressedImageProperty =
-            DependencyProperty.RegisterAttached("PressedImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("LightPressedImage", typeof(ImageSource), typeof(ImageButton), null);
 
         public static readonly DependencyProperty LightDisabledImageProperty =
-            DependencyProperty.RegisterAttached("DisabledImage", typeof(ImageSource), typeof(ImageButtonBase), null);
+            DependencyProperty.RegisterAttached("LightDisabledImage", typeof(ImageSource), typeof(ImageButton), null);
 
         /// <summary>
         /// With the dark theme on, setting NormalImage changes imgBtn.NormalImage, while setting

@@ -32,7 +32,7 @@ namespace Quavilor.UI.Controls
         public string Text 
         {
             get { return _text; }
-            set { _text = value;}
+            set { _text = value; tbLabel.Text = value; }
         }
 
         #endregion

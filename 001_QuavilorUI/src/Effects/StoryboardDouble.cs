@@ -116,15 +116,16 @@ namespace Quavilor.UI.Effects
 
 
             // The only place that clears _sb and _isRunning, so the next swap is allowed only
-            // after this runs.
+            // after this runs. They are cleared before ChangeUpDownCompleted, so a handler may
+            // start the next swap.
             _sb.Completed += (sender, e) =>
                 {
                     Target1.Projection = oldProjection1;
                     Target2.Projection = oldProjection2;
-                    if (ChangeUpDownCompleted != null)
-                        ChangeUpDownCompleted(sender, e);
                     _sb = null;
                     _isRunning = false;
+                    if (ChangeUpDownCompleted != null)
+                        ChangeUpDownCompleted(sender, e);
                 };
 
             // The Y key frames are then set from Distance. With Distance 96, Target1 reaches 48 at

@@ -83,22 +83,21 @@ namespace Quavilor.UI.Effects
             bNeedCallBase = false;
 
             StoryboardSingle storyboardSingle = new StoryboardSingle(_layout);
-            // Handlers run before the flag is cleared, so a Rotate call made from inside a handler
-            // is refused as still running.
+            // The flag is cleared before the handlers run, so a handler may call Rotate again.
             storyboardSingle.DisappearCompleted += (sender, e) =>
             {
+                _isRunning = false;
                 if (_rotateCompleted != null)
                 {
                     _rotateCompleted(sender, e);
                 }
-                _isRunning = false;
             };
 
             // All three portrait values count as the same starting point.
             if (OldOrientaion == PageOrientation.Portrait || OldOrientaion == PageOrientation.PortraitDown
                 || OldOrientaion == PageOrientation.PortraitUp)
             {
-                if (orientation == PageOrientation.Landscape)
+                if (orientation == PageOrientation.Landscape || orientation == PageOrientation.LandscapeLeft)
                 {
                     storyboardSingle.DisappearRotateZ(RotateDirection.Clockwise90, opacity);
                 }
@@ -106,8 +105,15 @@ namespace Quavilor.UI.Effects
                 {
                     storyboardSingle.DisappearRotateZ(RotateDirection.CounterClockwise90, opacity);
                 }
+                else
+                {
+                    // From one portrait value to another nothing turns.
+                    _isRunning = false;
+                    bNeedCallBase = true;
+                    return;
+                }
             }
-            else if (OldOrientaion == PageOrientation.Landscape) //90도
+            else if (OldOrientaion == PageOrientation.Landscape || OldOrientaion == PageOrientation.LandscapeLeft) //90도
             {
                 if (orientation == PageOrientation.LandscapeRight)
                 {
@@ -120,7 +126,7 @@ namespace Quavilor.UI.Effects
             }
             else if (OldOrientaion == PageOrientation.LandscapeRight)
             {
-                if (orientation == PageOrientation.Landscape)
+                if (orientation == PageOrientation.Landscape || orientation == PageOrientation.LandscapeLeft)
                 {
                     storyboardSingle.DisappearRotateZ(RotateDirection.Clockwise180, opacity);
                 }
