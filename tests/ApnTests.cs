@@ -34,7 +34,10 @@ namespace Tests
                 string question = "MessageBox \"No Profile found!\": Registered profile's maximum cound is limited to 6";
                 Assert.Contains(question + " -> OK", output);
                 Assert.Contains(question + " -> Cancel", output);
-                Assert.DoesNotContain("[0]", Phone.LastScreen(output));
+                screen = Phone.LastScreen(output);
+                Assert.DoesNotContain("[0]", screen);
+                Assert.Contains("ListBox listBoxGPRSSettings\n", screen);
+                Assert.DoesNotContain("[busy]", screen);
             }
         }
 

@@ -41,7 +41,7 @@ namespace Tests
             {
                 phone.State.SetSetting("radio", "Forward4", "+33123");
                 string output = phone.Run("tap \"Call forwarding\"", "wait 300", "show",
-                    "check ForwardingBusySwitch", "type textBox_fwdBusy 0105555", "tap button_fwdBusy", "wait 1200",
+                    "check ForwardingBusySwitch", "type textBox_fwdBusy 0105555", "tap button_fwdBusy", "tap button_fwdBusy", "wait 1200",
                     "uncheck ForwardingAnswerSwitch", "wait 1200", "show");
                 string screen = Phone.LastScreen(output.Substring(0, output.IndexOf("> check")));
                 Assert.Contains("ToggleSwitch ForwardingAllSwitch \"Off\" [ ]", screen);

@@ -36,7 +36,10 @@ namespace Tests
                 string output = phone.Run("tap ActiveProfile", "wait 300", "show", "answer cancel", "select ProfileList 2", "show");
                 Assert.Contains("[1] [selected]\n          TextBlock \"Operator A\"", output);
                 Assert.Contains("MessageBox \"Warning\": Registered profile's maximum cound is limited to six -> Cancel", output);
-                Assert.Contains("page /page_profile/NetworkProfileList.xaml", Phone.LastScreen(output));
+                string screen = Phone.LastScreen(output);
+                Assert.Contains("page /page_profile/NetworkProfileList.xaml", screen);
+                Assert.Contains("ListBox ProfileList\n", screen);
+                Assert.Contains("[1] [selected]\n          TextBlock \"Operator A\"", screen);
                 Assert.Equal("Operator A", phone.State.GetString(Phone.HKLM, Active, "ConfigXMLCurSet"));
                 Assert.Equal(0u, phone.Dword("UpdateSpecific"));
 

@@ -18,6 +18,11 @@ namespace Tests
                 Assert.Contains("ListPicker listpickerAuthType \"Authentication type\": chap", screen);
                 Assert.Contains("TextBox EditName \"newuser\"", screen);
                 Assert.Contains("TextBox EditProxyPort \"8081\"", screen);
+
+                // An Internet profile back from deactivation still takes an MMSC once its type is MMS.
+                screen = Phone.LastScreen(phone.Run("tap EditAPN", "wait 300", "appbar Add", "deactivate", "activate",
+                    "select listpickerProfileCategory 1", "show"));
+                Assert.Contains("TextBlock LabelMMSC \"MMSC\"\n          TextBox EditMMSC \"\"", screen);
             }
         }
 

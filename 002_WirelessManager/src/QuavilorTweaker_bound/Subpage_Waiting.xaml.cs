@@ -38,7 +38,7 @@ namespace QuavilorTweaker_bound
 
         /// <summary>
         /// The current status is read as soon as the page is built. Without a RIL interface no read
-        /// is started and the switch stays enabled with its default state.
+        /// is started and the switch stays disabled with its default state.
         /// </summary>
         public Subpage_Waiting()
         {
@@ -75,6 +75,10 @@ namespace QuavilorTweaker_bound
                 // running.
                 this.ShowProgress();
                 this.backgroundWorkerBegin.RunWorkerAsync();
+            }
+            else
+            {
+                this.WaitingSwitch.IsEnabled = false;
             }
         }
 
@@ -155,20 +159,17 @@ namespace QuavilorTweaker_bound
 
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // The set call is sent to the UI thread because it reads WaitingSwitch. It is queued
-            // before the worker finishes, so it runs before the completion handler checks
-            // pdwResult.
-            Dispatcher.BeginInvoke(() =>
+            // The set call runs on this worker. The switch state was read on the UI thread and
+            // handed in as the argument, and pdwResult is set before the completion handler
+            // checks it.
+            if ((bool)e.Argument)
             {
-                if (this.WaitingSwitch.IsChecked == true)
-                {
-                    tempRILInterface.SetCallWaitingStatus(RIL_INFOCLASS_NONE, RIL_SVCSTAT_ENABLED, out pdwResult);
-                }
-                else
-                {
-                    tempRILInterface.SetCallWaitingStatus(RIL_INFOCLASS_NONE, RIL_SVCSTAT_DISABLED, out pdwResult);
-                }
-            });
+                tempRILInterface.SetCallWaitingStatus(RIL_INFOCLASS_NONE, RIL_SVCSTAT_ENABLED, out pdwResult);
+            }
+            else
+            {
+                tempRILInterface.SetCallWaitingStatus(RIL_INFOCLASS_NONE, RIL_SVCSTAT_DISABLED, out pdwResult);
+            }
             System.Threading.Thread.Sleep(1000);
         }
 
@@ -217,7 +218,7 @@ namespace QuavilorTweaker_bound
             this.ShowProgress();
             // RunWorkerAsync throws if the worker is busy; ShowProgress disables the switch until
             // the completion handler re-enables it.
-            this.backgroundWorker.RunWorkerAsync();
+            this.backgroundWorker.RunWorkerAsync(this.WaitingSwitch.IsChecked == true);
         }
     }
 }

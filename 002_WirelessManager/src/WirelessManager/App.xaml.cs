@@ -140,7 +140,7 @@ namespace WirelessManager
                 MessageBox.Show(WirelessManager.Res.ResContainer.WP7_WIRELESSMANAGER_WARNING_MSG_WIRELESSMGR);   // force application to exit and display message
                  return; // Error
             }
-            IsolatedStorageFile asi = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile asi = IsolatedStorageFile.GetUserStoreForApplication();
             // Requires at least 5 MB free, i.e. 5 * 1024 * 1024 = 5,242,880 bytes, otherwise the
             // app exits with a storage warning.
             if (asi.AvailableFreeSpace < 5 * 1024 * 1024)

@@ -55,11 +55,15 @@ namespace WirelessManager
         }
 
         /// <summary>
-        /// Runs after LoadProfileList returns, so ProfileItems is fully built before IsDataLoaded
-        /// is set.
+        /// Runs after LoadProfileList returns or throws; when it returns, ProfileItems is fully built
+        /// before IsDataLoaded is set.
         /// </summary>
         void backgroundWorkerLoadProfileList_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A failed load still ends the wait for the list, and idle detection, turned off by
+            // LoadProfileList, comes back on.
+            if (e.Error != null)
+                PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
             this.IsDataLoaded = true;
         }
 
@@ -207,7 +211,8 @@ namespace WirelessManager
             Console.WriteLine("[WMGR] XML List Version :  " + strver);
 
             Stream resourceStreamInfo = Application.GetResourceStream(new Uri("XML/_xmlList.txt", UriKind.Relative)).Stream;
-            StreamReader xmlReader = new StreamReader(resourceStreamInfo);
+            // The reader, and with it the stream, is disposed when this method returns or throws.
+            using StreamReader xmlReader = new StreamReader(resourceStreamInfo);
             string line = xmlReader.ReadLine();
             // The first line must be a plain unsigned number, or Convert.ToUInt32 throws.
             uint resDataXmlVersion = System.Convert.ToUInt32(line);
@@ -291,7 +296,7 @@ namespace WirelessManager
         
         /// <summary>
         /// Runs on the background worker. Idle detection is off while it runs and turned back on at
-        /// the end, unless an exception is thrown first.
+        /// the end, or by the completion handler if an exception is thrown first.
         /// </summary>
         private Boolean LoadProfileList()
         {

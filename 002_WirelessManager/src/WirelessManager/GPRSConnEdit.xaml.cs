@@ -311,12 +311,10 @@ namespace WirelessManager
                 //MMS profile
                 EditMMSC.Text = GPRSConnEdit_TombstoneData.MMSProfileMMSC;
 
-                // Index 1 is the MMS type. The MMSC label and its panel follow the picker through
-                // the converter binding, but the text box is set explicitly here as well.
-                if (listpickerProfileCategory.SelectedIndex == 0 || listpickerProfileCategory.SelectedIndex == 2)
-                    EditMMSC.Visibility = System.Windows.Visibility.Collapsed;
-                else
-                    EditMMSC.Visibility = System.Windows.Visibility.Visible;//MMSC shown
+                // Index 1 is the MMS type. The MMSC label, the text box and their panel follow the
+                // picker through the converter binding on the panel, so the text box stays shown
+                // for a later change of type.
+                EditMMSC.Visibility = System.Windows.Visibility.Visible;//MMSC shown
             }
         }
 

@@ -229,6 +229,11 @@ namespace WirelessManager
             // Finally stop the timer
             (sender as DispatcherTimer).Stop();
 
+            // The MMS list is cleared before reloading, because ParseAndPopulateMMSProfiles only
+            // appends.
+            if (MMSSettingsList.Count > 0)
+                MMSSettingsList.Clear();
+
             // Get the MMS Settings
             UpdateMMSSetting();
 
@@ -249,13 +254,22 @@ namespace WirelessManager
                     if (CanLaunchExe(4) == true)
                     {
                         SetBusyFlag(1);
-                        // This export is GPRS only, so the MMS list read earlier on this tick is
-                        // kept.
+                        // This export is GPRS only, so the next tick reads the MMS list again from
+                        // the file the first export wrote.
                         Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETALLGPRSPROFILES");
 
                         // Setup the timer again
                         timerForGprsSettings.Start();
                     }
+                    else
+                    {
+                        HideBusyInformation();
+                    }
+                }
+                else
+                {
+                    // No retry: the busy display ends with the list as it is.
+                    HideBusyInformation();
                 }
             }
 
@@ -592,6 +606,9 @@ namespace WirelessManager
             // Finally stop the timer
             (sender as DispatcherTimer).Stop();
 
+            if (MMSSettingsList.Count > 0)
+                MMSSettingsList.Clear();
+
             // Parse and Populate MMS settings
             UpdateMMSSetting();
         }
@@ -790,8 +807,6 @@ namespace WirelessManager
                 if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "characteristic" 
                     && reader.Depth == 2)
                 {
-                    // For skipped profiles, the held values are not cleared here; values that the
-                    // next profile does not set carry over into it.
                     if (addThisProfile)
                     {
                         // Remove the @WAP and @wap strings from the APN name
@@ -805,15 +820,16 @@ namespace WirelessManager
                                                                        mmsAPN,
                                                                        domainKey);
                         ProxySettingsList.Add(proxyProfile);
-
-                        // Clear all temporary holding
-                        connName = "";
-                        proxyIP = "";
-                        proxyPort = "";
-                        mmsAPN = "";
-                        domainKey = "";
-                        addThisProfile = false;
                     }
+
+                    // Clear all temporary holding, for skipped profiles too, so no value carries
+                    // over into the next profile.
+                    connName = "";
+                    proxyIP = "";
+                    proxyPort = "";
+                    mmsAPN = "";
+                    domainKey = "";
+                    addThisProfile = false;
                 }
             }
         }

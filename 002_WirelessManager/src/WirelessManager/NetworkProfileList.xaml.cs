@@ -57,8 +57,9 @@ namespace WirelessManager
         {
 
 
-            // This swallows only the selection made by Loaded and records its index. Every later
-            // change dims the list until the switch finishes.
+            // This swallows only the selection made by Loaded, or put back after a cancelled
+            // change, and records its index. Every other change dims the list until the switch
+            // finishes.
             if (isJustLoaded)
             {
                 isJustLoaded = false;
@@ -135,6 +136,13 @@ namespace WirelessManager
 
             if (result == MessageBoxResult.Cancel)
             {
+                // The active profile stays, so its selection comes back and the list is undimmed.
+                if (ProfileList.SelectedIndex != currentSelectedItem)
+                {
+                    isJustLoaded = true;
+                    ProfileList.SelectedIndex = currentSelectedItem;
+                }
+                ProfileList.Opacity = 1;
                 return;
             }
 

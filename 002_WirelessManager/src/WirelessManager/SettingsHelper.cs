@@ -64,8 +64,8 @@ namespace WirelessManager
             if (stream == null)
                 return null;
 
-            // The reader and stream are not disposed here.
-            StreamReader rdr = new StreamReader(stream);
+            // Disposing the reader disposes the stream too.
+            using StreamReader rdr = new StreamReader(stream);
 
             return rdr.ReadToEnd();
         }

@@ -43,7 +43,6 @@ namespace WirelessManager
         uint pdwDelayTimeAnswer = dwDefaultDelayTime;
         uint pdwDelayTimeReach = dwDefaultDelayTime;
         uint pdwDelayTimeBusy = dwDefaultDelayTime;
-        uint pdwResult = 0;
         uint pdwResultAll = 0;
         uint pdwResultAnswer = 0;
         uint pdwResultReach = 0;
@@ -446,8 +445,8 @@ namespace WirelessManager
         }
 
         /// <summary>
-        /// The outcome is taken from the shared pdwResult field. Only 0x03 counts as failure, and
-        /// every other value is handled as success.
+        /// The outcome is this request's own result. Only 0x03 counts as failure, and every other
+        /// value is handled as success.
         /// </summary>
         void backgroundWorkerRemoveAll_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -455,7 +454,7 @@ namespace WirelessManager
                 {
                     progress.Hide();
 
-                    if (pdwResult == 0x03)
+                    if ((uint)e.Result == 0x03)
                     {
                         MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                         try
@@ -510,24 +509,22 @@ namespace WirelessManager
         }
 
         /// <summary>
-        /// The radio call is queued onto the UI thread, not run on the worker thread. The worker
-        /// only sleeps one second before RunWorkerCompleted fires. The completion handler reads
-        /// pdwResult, which the queued call sets through its out parameter.
+        /// The radio call runs on the worker thread, which then sleeps one second before
+        /// RunWorkerCompleted fires. The completion handler reads this request's own result.
         /// </summary>
         void backgroundWorkerRemoveAll_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    // pdwResult is one field shared by all eight workers. Only one request should
-                    // be active at a time, or one request's result can be read as another's.
-                    tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_UNCONDITIONAL, RIL_INFOCLASS_VOICE, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                // Each request keeps its own result, so two requests at once cannot read each
+                // other's.
+                tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_UNCONDITIONAL, RIL_INFOCLASS_VOICE, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -547,7 +544,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -577,16 +574,15 @@ namespace WirelessManager
 
         void backgroundWorkerRemoveAnswer_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_NOREPLY, RIL_INFOCLASS_VOICE, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_NOREPLY, RIL_INFOCLASS_VOICE, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -606,7 +602,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -634,16 +630,15 @@ namespace WirelessManager
 
         void backgroundWorkerRemoveReach_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_UNREACHABLE, RIL_INFOCLASS_VOICE, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_UNREACHABLE, RIL_INFOCLASS_VOICE, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -663,7 +658,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -691,16 +686,15 @@ namespace WirelessManager
 
         void backgroundWorkerRemoveBusy_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_MOBILEBUSY, RIL_INFOCLASS_VOICE, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                tempRILInterface.RemoveCallForwardingSettings(RIL_FWDREASON_MOBILEBUSY, RIL_INFOCLASS_VOICE, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -720,7 +714,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
                 {
                     progress.Hide();
-                    if (pdwResult == 0x03)
+                    if ((uint)e.Result == 0x03)
                     {
                         MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                         try
@@ -764,19 +758,17 @@ namespace WirelessManager
 
         void backgroundWorkerAddAll_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
-                {
-                    try
-                    {
-                        // The unconditional, unreachable and busy rules are added with a time of
-                        // 0. Only the no-reply rule passes dwDefaultDelayTime, which is 20.
-                        tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_UNCONDITIONAL, RIL_INFOCLASS_VOICE, textBox_fwdAll.Text, 0, out pdwResult);
-                    }
-                    catch
-                    {
-                    }
-                }
-            );
+            uint pdwResult = 0;
+            try
+            {
+                // The unconditional, unreachable and busy rules are added with a time of
+                // 0. Only the no-reply rule passes dwDefaultDelayTime, which is 20.
+                tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_UNCONDITIONAL, RIL_INFOCLASS_VOICE, (string)e.Argument, 0, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -796,7 +788,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -824,18 +816,17 @@ namespace WirelessManager
 
         void backgroundWorkerAddAnswer_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    // The no-reply rule passes dwDefaultDelayTime, which is 20, as its time value.
-                    // The other three add calls pass 0.
-                    tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_NOREPLY, RIL_INFOCLASS_VOICE, textBox_fwdAns.Text, dwDefaultDelayTime, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                // The no-reply rule passes dwDefaultDelayTime, which is 20, as its time value.
+                // The other three add calls pass 0.
+                tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_NOREPLY, RIL_INFOCLASS_VOICE, (string)e.Argument, dwDefaultDelayTime, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -855,7 +846,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -884,16 +875,15 @@ namespace WirelessManager
 
         void backgroundWorkerAddReach_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_UNREACHABLE, RIL_INFOCLASS_VOICE, textBox_fwdReach.Text, 0, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_UNREACHABLE, RIL_INFOCLASS_VOICE, (string)e.Argument, 0, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -913,7 +903,7 @@ namespace WirelessManager
             Dispatcher.BeginInvoke(() =>
             {
                 progress.Hide();
-                if (pdwResult == 0x03)
+                if ((uint)e.Result == 0x03)
                 {
                     MessageBox.Show(ResContainer.WP7_WIRELESSMANAGER_NETWORK_ERROR_SET, ResContainer.WP7_WIRELESSMANAGER_COMMON_ERROR, MessageBoxButton.OK);
                     try
@@ -942,16 +932,15 @@ namespace WirelessManager
 
         void backgroundWorkerAddBusy_DoWork(object sender, DoWorkEventArgs e)
         {
-            Dispatcher.BeginInvoke(() =>
+            uint pdwResult = 0;
+            try
             {
-                try
-                {
-                    tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_MOBILEBUSY, RIL_INFOCLASS_VOICE, textBox_fwdBusy.Text, 0, out pdwResult);
-                }
-                catch
-                {
-                }
-            });
+                tempRILInterface.AddCallForwardingSettings(RIL_FWDREASON_MOBILEBUSY, RIL_INFOCLASS_VOICE, (string)e.Argument, 0, out pdwResult);
+            }
+            catch
+            {
+            }
+            e.Result = pdwResult;
             Thread.Sleep(1000);
         }
         #endregion
@@ -997,12 +986,12 @@ namespace WirelessManager
                 this.button_fwdNumBusy.IsEnabled = true;
                 // A network removal is only sent when the cached status says the rule is enabled.
                 // If the user switches off before confirming a number, only the UI is reset.
-                if (this.pdwStatusAll == RIL_SVCSTAT_ENABLED)
+                if (this.pdwStatusAll == RIL_SVCSTAT_ENABLED && !this.backgroundWorkerRemoveAll.IsBusy)
                 {
                     this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                     this.progress.Show();
-                    // RunWorkerAsync throws if this worker is still busy. Here the worker can only
-                    // be busy if the switch is clicked again within the one-second wait.
+                    // RunWorkerAsync throws if this worker is still busy, which it is if the switch
+                    // is clicked again within the one-second wait; then only the UI is reset.
                     this.backgroundWorkerRemoveAll.RunWorkerAsync();
                 }
                 else
@@ -1027,7 +1016,7 @@ namespace WirelessManager
                 // As with the unconditional switch, the removal request is only sent when the
                 // cached status says enabled. The conditional switches are not disabled while the
                 // request runs.
-                if (this.pdwStatusAnswer == RIL_SVCSTAT_ENABLED)
+                if (this.pdwStatusAnswer == RIL_SVCSTAT_ENABLED && !this.backgroundWorkerRemoveAnswer.IsBusy)
                 {
                     this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                     this.progress.Show();
@@ -1052,7 +1041,7 @@ namespace WirelessManager
             }
             else
             {
-                if (this.pdwStatusReach == RIL_SVCSTAT_ENABLED)
+                if (this.pdwStatusReach == RIL_SVCSTAT_ENABLED && !this.backgroundWorkerRemoveReach.IsBusy)
                 {
                     this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                     this.progress.Show();
@@ -1077,7 +1066,7 @@ namespace WirelessManager
             }
             else
             {
-                if (this.pdwStatusBusy == RIL_SVCSTAT_ENABLED)
+                if (this.pdwStatusBusy == RIL_SVCSTAT_ENABLED && !this.backgroundWorkerRemoveBusy.IsBusy)
                 {
                     this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                     this.progress.Show();
@@ -1096,41 +1085,41 @@ namespace WirelessManager
         {
             // An empty or null number sends no request. The switch then stays on with the entry
             // field open.
-            if (!string.IsNullOrEmpty(this.textBox_fwdAll.Text))
+            if (!string.IsNullOrEmpty(this.textBox_fwdAll.Text) && !this.backgroundWorkerAddAll.IsBusy)
             {
                 this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                 this.progress.Show();
-                this.backgroundWorkerAddAll.RunWorkerAsync();
+                this.backgroundWorkerAddAll.RunWorkerAsync(this.textBox_fwdAll.Text);
             }
         }
 
         private void button_fwdAns_Click(object sender, RoutedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(this.textBox_fwdAns.Text))
+            if (!string.IsNullOrEmpty(this.textBox_fwdAns.Text) && !this.backgroundWorkerAddAnswer.IsBusy)
             {
                 this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                 this.progress.Show();
-                this.backgroundWorkerAddAnswer.RunWorkerAsync();
+                this.backgroundWorkerAddAnswer.RunWorkerAsync(this.textBox_fwdAns.Text);
             }
         }
 
         private void button_fwdReach_Click(object sender, RoutedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(this.textBox_fwdReach.Text))
+            if (!string.IsNullOrEmpty(this.textBox_fwdReach.Text) && !this.backgroundWorkerAddReach.IsBusy)
             {
                 this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                 this.progress.Show();
-                this.backgroundWorkerAddReach.RunWorkerAsync();
+                this.backgroundWorkerAddReach.RunWorkerAsync(this.textBox_fwdReach.Text);
             }
         }
 
         private void button_fwdBusy_Click(object sender, RoutedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(this.textBox_fwdBusy.Text))
+            if (!string.IsNullOrEmpty(this.textBox_fwdBusy.Text) && !this.backgroundWorkerAddBusy.IsBusy)
             {
                 this.progress.Text = ResContainer.WP7_WIRELESSMANAGER_NETWORK_REQUEST;
                 this.progress.Show();
-                this.backgroundWorkerAddBusy.RunWorkerAsync();
+                this.backgroundWorkerAddBusy.RunWorkerAsync(this.textBox_fwdBusy.Text);
             }
 
         }

@@ -47,10 +47,9 @@ namespace WirelessManager
                     return ret;
                 }
 
-                // Hyphens are checked by position, and every other inner character must be a hex
-                // digit. Missing hyphens are not checked separately, because the length then
-                // forces a misplaced or non-hex character.
-                if (guidStr[i] == '-' && i != 9 && i != 14 && i != 19 && i != 24)
+                // Hyphens must stand at exactly these positions, and every other inner character
+                // must be a hex digit.
+                if ((guidStr[i] == '-') != (i == 9 || i == 14 || i == 19 || i == 24))
                 {
                     return ret;
                 }

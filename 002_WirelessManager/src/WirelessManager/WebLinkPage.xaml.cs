@@ -73,7 +73,7 @@ namespace WirelessManager
                 return false;
             }
 
-            if (sTargetURL.StartsWith("http://"))
+            if (sTargetURL.StartsWith("http://") || sTargetURL.StartsWith("https://"))
             {
 
                 //  if url string start with 'http' we load it from web
