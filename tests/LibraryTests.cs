@@ -233,12 +233,13 @@ namespace Tests
             Ui(() => orientation.Rotate(PageOrientation.Landscape, out first), 350);
             Ui(() => orientation.Rotate(PageOrientation.PortraitUp, out first), 350);
             Assert.Equal(new[] { 180.0, -180.0, 90.0 }, turns);
-            // The phone reports LandscapeLeft; a portrait-to-portrait change turns nothing and blocks nothing.
+            // The phone reports LandscapeLeft; a portrait-to-portrait or LandscapeLeft-to-Landscape change turns nothing and blocks nothing.
             bool portrait = false;
             Ui(() => orientation.Rotate(PageOrientation.PortraitDown, out portrait), 0);
             Ui(() => orientation.Rotate(PageOrientation.LandscapeLeft, out first), 350);
+            Ui(() => orientation.Rotate(PageOrientation.Landscape, out same), 0);
             Ui(() => orientation.Rotate(PageOrientation.LandscapeRight, out second), 350);
-            Assert.Equal((true, false, false), (portrait, first, second));
+            Assert.Equal((true, false, true, false), (portrait, first, same, second));
             Assert.Equal(new[] { 180.0, -180.0, 90.0, -90.0, 180.0 }, turns);
         }
 

@@ -119,6 +119,13 @@ namespace Quavilor.UI.Effects
                 {
                     storyboardSingle.DisappearRotateZ(RotateDirection.CounterClockwise180, opacity);
                 }
+                else if (orientation == PageOrientation.Landscape || orientation == PageOrientation.LandscapeLeft)
+                {
+                    // Landscape and LandscapeLeft face the same way, so nothing turns.
+                    _isRunning = false;
+                    bNeedCallBase = true;
+                    return;
+                }
                 else
                 {
                     storyboardSingle.DisappearRotateZ(RotateDirection.CounterClockwise90, opacity);
