@@ -17,7 +17,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// QuavilorUI's jobs (L1-L8) in-process on the phone platform stand-in. Its UI loop and
+    /// QuavilorUI's jobs in-process on the phone platform stand-in. Its UI loop and
     /// Application.Current are process-wide, so these tests share one collection and never overlap.
     /// </summary>
     [Collection("UI loop")]
@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_PageTurnsAndSlidesInAndOut()
+        public void PageTurnsAndSlidesInAndOut()
         {
             var (page, title, log) = TurnPage();
             Ui(page.Init, 0);
@@ -107,7 +107,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_PageOnlyAlternatesEnterAndLeaveAndIgnoresCallsWhileRunning()
+        public void PageOnlyAlternatesEnterAndLeaveAndIgnoresCallsWhileRunning()
         {
             var (page, title, log) = TurnPage();
             Ui(page.Leave, 0);
@@ -125,7 +125,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_SingleElementMovesScalesFadesAndRotatesOutAndIn()
+        public void SingleElementMovesScalesFadesAndRotatesOutAndIn()
         {
             var move = Single();
             var z = Single();
@@ -168,7 +168,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_MoveInNeedsAMoveOutAndCallsFromHandlersOrBetweenStagesAreIgnored()
+        public void MoveInNeedsAMoveOutAndCallsFromHandlersOrBetweenStagesAreIgnored()
         {
             var single = Single();
             Ui(() => single.sb.AppearMoveIn(StoryboardSingle.BeginPosition.Right), 0);
@@ -187,7 +187,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_RowsSwapOnceAtATimeAndTheLayoutRotates()
+        public void RowsSwapOnceAtATimeAndTheLayoutRotates()
         {
             Border upper = new Border(), lower = new Border();
             StoryboardDouble swap = new StoryboardDouble(upper, lower, 96);
@@ -212,7 +212,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_RotateAnimatesOnlyARealChangeNotWhileRunningAndTurnsByTheWayItCame()
+        public void RotateAnimatesOnlyARealChangeNotWhileRunningAndTurnsByTheWayItCame()
         {
             Border layout = new Border();
             StoryboardOrientation orientation = new StoryboardOrientation(layout);
@@ -244,7 +244,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_ComboBoxShowsTheFirstItemExpandsAndCollapsesOnAChoice()
+        public void ComboBoxShowsTheFirstItemExpandsAndCollapsesOnAChoice()
         {
             ComboBox combo = new ComboBox();
             Button button = (Button)combo.FindName("button");
@@ -269,7 +269,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_ImageButtonTakesTheDarkImagesUnderTheDarkThemeAndPassesClickOn()
+        public void ImageButtonTakesTheDarkImagesUnderTheDarkThemeAndPassesClickOn()
         {
             ImageButton imageButton = new ImageButton();
             ImageButtonBase inner = (ImageButtonBase)imageButton.FindName("imgBtn");
@@ -291,7 +291,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_UnderTheLightThemeOnlyTheLightImagesReachTheInnerButton()
+        public void UnderTheLightThemeOnlyTheLightImagesReachTheInnerButton()
         {
             Application.Current.Resources["PhoneLightThemeVisibility"] = Visibility.Visible;
             try
@@ -316,7 +316,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_LoadingShowsOneStyledBarAndStopRemovesIt()
+        public void LoadingShowsOneStyledBarAndStopRemovesIt()
         {
             LoadingControl loading = new LoadingControl();
             Panel panel = (Panel)loading.FindName("panel");
@@ -333,7 +333,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_StartWithoutTheStyleThrowsAndAddsNoBar()
+        public void StartWithoutTheStyleThrowsAndAddsNoBar()
         {
             LoadingControl loading = new LoadingControl();
             loading.Resources.Remove("PerformanceProgressBar");
@@ -342,7 +342,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_MultiSelectorStylesByModeAppearsOnFirstLayoutAndDisappearsOnce()
+        public void MultiSelectorStylesByModeAppearsOnFirstLayoutAndDisappearsOnce()
         {
             foreach (SelectionMode mode in new[] { SelectionMode.Single, SelectionMode.Multiple })
             {
@@ -363,7 +363,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_AppearWaitsForVisibleItemsEndsAtTheSelectedOnePlaysOnceUntilDisappear()
+        public void AppearWaitsForVisibleItemsEndsAtTheSelectedOnePlaysOnceUntilDisappear()
         {
             MultiSelector selector = Selector(SelectionMode.Single, 0);
             selector.Visibility = Visibility.Collapsed;
@@ -393,7 +393,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_ThemeScrollViewerAndNumberSeparators()
+        public void ThemeScrollViewerAndNumberSeparators()
         {
             Assert.True(ThemeHelper.IsDarkTheme());
             ListBox list = new ListBox();
