@@ -66,7 +66,7 @@ namespace Quavilor.UI.Controls
         {
             InitializeComponent();
             // NaN returns LayoutRoot to automatic height once expanding ends.
-            this.SBListBoxMode.Completed += (obhect, e) =>
+            this.SBListBoxMode.Completed += (sender, e) =>
             {
                 this.LayoutRoot.Height = double.NaN;
             };

@@ -99,8 +99,7 @@ namespace Quavilor.UI.Effects
             Storyboard.SetTarget(MoveOutX, Target);
             // The XAML paths address CompositeTransform properties, so a fresh one must be in
             // place before Begin or the paths cannot resolve.
-            CompositeTransform ct = new CompositeTransform();
-            Target.RenderTransform = ct;
+            Target.RenderTransform = new CompositeTransform();
 
             // The delay is in milliseconds; for example, 150 waits 0.15 s before the 0.3 s slide
             // starts.
@@ -200,8 +199,7 @@ namespace Quavilor.UI.Effects
                 };
 
                 Storyboard.SetTarget(MoveInX, Target);
-                CompositeTransform ct = new CompositeTransform();
-                Target.RenderTransform = ct;
+                Target.RenderTransform = new CompositeTransform();
 
                 MoveInX.BeginTime = TimeSpan.FromMilliseconds(milisecondsDelay);
                 MoveInX.Begin();
@@ -239,8 +237,7 @@ namespace Quavilor.UI.Effects
             };
 
             Storyboard.SetTarget(ZAxis, Target);
-            CompositeTransform ct = new CompositeTransform();
-            Target.RenderTransform = ct;
+            Target.RenderTransform = new CompositeTransform();
             // Scaling about the centre makes the element shrink to its midpoint rather than its
             // top-left corner. The transform and origin are left in place afterwards.
             Target.RenderTransformOrigin = new Point(0.5, 0.5);
@@ -286,10 +283,9 @@ namespace Quavilor.UI.Effects
             };
 
             Storyboard.SetTarget(ZAxis, Target);
-            CompositeTransform ct = new CompositeTransform();
             // A fresh transform has scale 1. With a delay, the element shows at full size until
             // the storyboard starts at its 0 key frame.
-            Target.RenderTransform = ct;
+            Target.RenderTransform = new CompositeTransform();
             Target.RenderTransformOrigin = new Point(0.5, 0.5);
 
             ZAxis.BeginTime = TimeSpan.FromMilliseconds(milisecondsDelay);
@@ -312,7 +308,7 @@ namespace Quavilor.UI.Effects
 
             // Visibility collapses exactly when the 0.5 s fade ends. Only then does the element
             // stop taking layout space and input.
-            string _opacityOut = @"<Storyboard xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"">
+            string _opacityOutXaml = @"<Storyboard xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation"">
         	    <DoubleAnimation Duration=""0:0:0.5"" To=""0"" Storyboard.TargetProperty=""(UIElement.Opacity)""/>
         	    <ObjectAnimationUsingKeyFrames Storyboard.TargetProperty=""(UIElement.Visibility)"">
         		    <DiscreteObjectKeyFrame KeyTime=""0:0:0.5"">
@@ -323,8 +319,8 @@ namespace Quavilor.UI.Effects
         	    </ObjectAnimationUsingKeyFrames>
             </Storyboard>";
 
-            Storyboard _opacityOutXaml = (Storyboard)XamlReader.Load(_opacityOut);
-            _opacityOutXaml.Completed += (sender, e) =>
+            Storyboard _opacityOutSB = (Storyboard)XamlReader.Load(_opacityOutXaml);
+            _opacityOutSB.Completed += (sender, e) =>
             {
                 if (DisappearCompleted != null)
                 {
@@ -334,9 +330,9 @@ namespace Quavilor.UI.Effects
                 _isRunning = false;
             };
 
-            Storyboard.SetTarget(_opacityOutXaml, Target);
-            _opacityOutXaml.BeginTime = TimeSpan.FromMilliseconds(milisecondsDelay);
-            _opacityOutXaml.Begin();
+            Storyboard.SetTarget(_opacityOutSB, Target);
+            _opacityOutSB.BeginTime = TimeSpan.FromMilliseconds(milisecondsDelay);
+            _opacityOutSB.Begin();
         }
 
         public void AppearOpacity(double milisecondsDelay = 0)
@@ -503,7 +499,7 @@ namespace Quavilor.UI.Effects
 
             // This is read before GetPlaneProjection, which may create a projection. A target that
             // had none gets null back at the end.
-            var Old = Target.Projection;
+            var oldProjection = Target.Projection;
 
             if (Target.GetPlaneProjection() == null)
             {
@@ -542,7 +538,7 @@ namespace Quavilor.UI.Effects
                 // This runs after the DisappearCompleted handlers, so they still see the rotated
                 // projection. Restoring drops the rotation, while the storyboard keeps opacity
                 // held at the faded value.
-                Target.Projection = Old;
+                Target.Projection = oldProjection;
                 _isRunning = false;
             };
 
