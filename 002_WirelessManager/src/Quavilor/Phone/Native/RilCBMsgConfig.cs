@@ -65,12 +65,12 @@ namespace Quavilor.Phone.Native
             // sinlge chanel only, no range
             if (range.dwMin == range.dwMax)
             {
-                foreach (RILRANGE list in this.channelList)
+                foreach (RILRANGE entry in this.channelList)
                 {
                     // list of chanel, no range
-                    if (list.dwMin == list.dwMax)
+                    if (entry.dwMin == entry.dwMax)
                     {
-                        if(list.dwMin == range.dwMin)
+                        if(entry.dwMin == range.dwMin)
                         {
                             result = true;
                         }

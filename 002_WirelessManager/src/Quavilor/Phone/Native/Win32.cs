@@ -146,9 +146,7 @@ namespace Quavilor.Phone.Native
             // coclass is created on the next line; creating it first would fail.
             Microsoft.Phone.InteropServices.ComBridge.RegisterComDll("WirelessManager_SecProxyClient.dll", new System.Guid("6992E452-12CB-4cb7-A9C8-5CC548159A69"));
             m_CoClass = new COSecWin32Proxy();
-            // The cast through object is needed because the COM class and the interface have no
-            // managed type relation the compiler can check.
-            m_CoInterface = (ISecProxyWin32Interface)(object)m_CoClass;
+            m_CoInterface = (ISecProxyWin32Interface)m_CoClass;
         }
 
         public ISecProxyWin32Interface GetComInterface()
