@@ -15,7 +15,7 @@ using Quavilor.Phone.Native;
 
 namespace WirelessManager.page_wifi
 {
-    public partial class Page1 : PhoneApplicationPage
+    public partial class IpSetting : PhoneApplicationPage
     {
         private ProgressIndicator progressIndIpAddr = null;
         private BackgroundWorker backgroundWorkerIp = null;
@@ -29,10 +29,10 @@ namespace WirelessManager.page_wifi
         private bool bDhcpStatus = true;
 
         // Constructor
-        public Page1()
+        public IpSetting()
         {
             InitializeComponent();
-            this.OrientationChanged += new EventHandler<OrientationChangedEventArgs>(Page1_OrientationChanged);
+            this.OrientationChanged += new EventHandler<OrientationChangedEventArgs>(IpSetting_OrientationChanged);
             WirelessManager.Effects.GlobalOrientation.lastOrientation = Orientation;
             /* Set ApplicationBar */
             CreateAppBarButton();
@@ -43,7 +43,7 @@ namespace WirelessManager.page_wifi
         }
 
         // event handler for orientation change
-        private void Page1_OrientationChanged(object sender, OrientationChangedEventArgs e)
+        private void IpSetting_OrientationChanged(object sender, OrientationChangedEventArgs e)
         {
             WirelessManager.Effects.WirelessManagerOrientationHelper.EffectOrientationChanged(sender, e);
         }
