@@ -340,7 +340,7 @@ namespace WirelessManager
                 }
             }
             // When the restrict-list flag is set, only the sales profiles are listed.
-            if (!isNetworkOrListictLockOn)
+            if (!isNetworkOrRestrictListLockOn)
             {
                 // Load Base Network XML
                 string value;
@@ -408,9 +408,9 @@ namespace WirelessManager
         /// </summary>
         public void LoadNetworkInformation()
         {
-            if (!_isNetworkOrListictLockOn)
+            if (!_isNetworkOrRestrictListLockOn)
             {
-                _isNetworkOrListictLockOn = (this.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "RestrictListOn") == 1 ? true : false);
+                _isNetworkOrRestrictListLockOn = (this.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "RestrictListOn") == 1 ? true : false);
             }
             _isAutoSettingUIOn = (this.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "ApnAutomaticApnUI") == 1 ? true : false);
             SetOrGetAutoSimStatus( true );
@@ -438,11 +438,11 @@ namespace WirelessManager
                 Win32.RegistrySetDWORD(App.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "AutomaticApnOn", (uint)(_autoChangeIsEnabled?1:0));    
         
         }
-        public bool isNetworkOrListictLockOn
+        public bool isNetworkOrRestrictListLockOn
         {
             get
             {
-                return _isNetworkOrListictLockOn;
+                return _isNetworkOrRestrictListLockOn;
             }
         }
         public bool isAutoSettingUIOn
@@ -454,7 +454,7 @@ namespace WirelessManager
         }
 
         private bool _autoChangeIsEnabled;
-        private bool _isNetworkOrListictLockOn;
+        private bool _isNetworkOrRestrictListLockOn;
         private bool _isAutoSettingUIOn;
 
         /// <summary>
@@ -505,9 +505,9 @@ namespace WirelessManager
         {
             for (int i = 0; i < 20; i++)
             {
-                uint curActiveProfile = 0;
-                Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "UpdateSpecific", out curActiveProfile);
-                if (curActiveProfile == 1)
+                uint updateSpecific = 0;
+                Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, @"System\State\Quavilor\Phone\WirelessManager", "UpdateSpecific", out updateSpecific);
+                if (updateSpecific == 1)
                     break;
                 Thread.Sleep(300);
             }

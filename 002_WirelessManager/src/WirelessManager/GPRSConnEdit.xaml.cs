@@ -392,7 +392,7 @@ namespace WirelessManager
             {
                 // Sets the busy flag before launching the tool, so other launches checked through
                 // CanLaunchExe wait while it runs.
-                GPRSProfileList.SetBusyFlag(1u);
+                GPRSProfileList.SetBusyFlag(Constants.SM_BUSY);
                 //Launch ConfigXML.exe
                 Win32.LaunchExe(@"\windows\ConfigXML.exe", @"SM_SETCOMPLETEPROFILES");
             }
@@ -496,7 +496,7 @@ namespace WirelessManager
                     //Validate the conditions to launch ConfigXML.exe
                     if (GPRSProfileList.CanLaunchExe(2))
                     {
-                        GPRSProfileList.SetBusyFlag(1u);
+                        GPRSProfileList.SetBusyFlag(Constants.SM_BUSY);
                         //Launch ConfigXML.exe
                         Win32.LaunchExe(@"\windows\ConfigXML.exe", @"SM_DELETEPROXYPROFILES");
                     }

@@ -130,7 +130,7 @@ namespace WirelessManager
             if (GPRSProfileList.CanLaunchExe())
             {
 
-                GPRSProfileList.SetBusyFlag(1);
+                GPRSProfileList.SetBusyFlag(Constants.SM_BUSY);
                 Native.Win32.LaunchExe(@"\windows\ConfigXML.exe", "SM_DELETEGPRSPROFILES");
 
                 if (GPRSProfileList.CanLaunchExe())

@@ -35,7 +35,7 @@ namespace WirelessManager
             InitializeComponent();
             
             // Set the BusyFlag to 0
-            SetBusyFlag(0);
+            SetBusyFlag(Constants.SM_NOTBUSY);
 
             // The application bar is built on Loaded and kept hidden until the first GPRS export
             // has been read.
@@ -131,7 +131,7 @@ namespace WirelessManager
             {
                 // The flag is set before launch so the first tick sees the tool as busy even if it
                 // has not started yet.
-                SetBusyFlag(1);
+                SetBusyFlag(Constants.SM_BUSY);
                 Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETALLMMSPROFILES");
             
                 // Setup a timer 
@@ -151,7 +151,7 @@ namespace WirelessManager
             // nothing is launched and the progress bar keeps running.
             if (CanLaunchExe() == true)
             {
-                SetBusyFlag(1);
+                SetBusyFlag(Constants.SM_BUSY);
                 // The tool writes both the GPRS and MMS output files; the tick handler reads both
                 // once the flag drops.
                 Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETALLGPRSMMSPROFILES");
@@ -216,14 +216,14 @@ namespace WirelessManager
 
         private void OnGprsSettingTimerTick(object sender, EventArgs e)
         {
-            UInt32 flag = 1;
+            UInt32 flag = Constants.SM_BUSY;
             bool foundProfiles = false;
             
             /* Check the BusyFlag - EXE is still doing I/O operation */
             Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, Win32.REG_WM_ROOT, Win32.REG_WM_BUSY_FLAG, out flag);
             // Any value other than 1 counts as finished, so a tick can also end the wait when the
             // flag was never set.
-            if (flag == 1) 
+            if (flag == Constants.SM_BUSY) 
                 return;
 
             // Finally stop the timer
@@ -253,7 +253,7 @@ namespace WirelessManager
                 { 
                     if (CanLaunchExe(4) == true)
                     {
-                        SetBusyFlag(1);
+                        SetBusyFlag(Constants.SM_BUSY);
                         // This export is GPRS only, so the next tick reads the MMS list again from
                         // the file the first export wrote.
                         Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETALLGPRSPROFILES");
@@ -464,7 +464,7 @@ namespace WirelessManager
             // for OnProxySettingTimerTick.
             if (CanLaunchExe() == true)
             {
-                SetBusyFlag(1);
+                SetBusyFlag(Constants.SM_BUSY);
                 Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETPROXYANDMMSPROFILES");
 
                 // Setup a timer 
@@ -530,11 +530,11 @@ namespace WirelessManager
 
         private void OnProxySettingTimerTick(object sender, EventArgs e)
         {
-            UInt32 flag = 1;
+            UInt32 flag = Constants.SM_BUSY;
 
             /* Check the BusyFlag - EXE is still doing I/O operation */
             Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, Win32.REG_WM_ROOT, Win32.REG_WM_BUSY_FLAG, out flag);
-            if (flag == 1)
+            if (flag == Constants.SM_BUSY)
                 return;
 
             // Finally stop the timer
@@ -596,11 +596,11 @@ namespace WirelessManager
 
         private void OnMMSSettingTimerTick(object sender, EventArgs e)
         {
-            UInt32 flag = 1;
+            UInt32 flag = Constants.SM_BUSY;
 
             /* Check the BusyFlag - EXE is still doing I/O operation */
             Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, Win32.REG_WM_ROOT, Win32.REG_WM_BUSY_FLAG, out flag);
-            if (flag == 1)
+            if (flag == Constants.SM_BUSY)
                 return;
 
             // Finally stop the timer
@@ -686,8 +686,8 @@ namespace WirelessManager
             string connName = "";
             string mmsAPN = "";
             string proxyIp = "";
-            string mmsc = "";
-            string port = "";
+            string messageSize = "";
+            string mmscAddress = "";
 
             // Create stream Reader
             XmlReader reader = System.Xml.XmlReader.Create(new StringReader(result));
@@ -709,7 +709,7 @@ namespace WirelessManager
                     string attribValue = reader.GetAttribute("name");
                     if (attribValue.ToUpper() == "MS")
                     {
-                        mmsc = reader.GetAttribute("value");
+                        messageSize = reader.GetAttribute("value");
                     }
                     else if (attribValue.ToUpper() == "TO-NAPID")
                     {
@@ -721,7 +721,7 @@ namespace WirelessManager
                     }
                     else if (attribValue.ToUpper() == "ADDR")
                     {
-                        port = reader.GetAttribute("value");
+                        mmscAddress = reader.GetAttribute("value");
                     }
                 }
 
@@ -733,16 +733,16 @@ namespace WirelessManager
                     MMSConItems MMSProfile = new MMSConItems(connName,
                                                              mmsAPN,
                                                              proxyIp,
-                                                             port,
-                                                             mmsc);
+                                                             mmscAddress,
+                                                             messageSize);
                     MMSSettingsList.Add(MMSProfile);
 
                     // Clear all temporary holding
                     connName = "";
                     proxyIp = "";
                     mmsAPN = "";
-                    port = "";
-                    mmsc = "";
+                    mmscAddress = "";
+                    messageSize = "";
                 }
             }
         }
@@ -756,7 +756,7 @@ namespace WirelessManager
             string connName = "";
             string proxyIP = "";
             string proxyPort = "";
-            string mmsAPN = "";
+            string proxyApn = "";
             string domainKey = "";
             bool addThisProfile = false;
             
@@ -792,7 +792,7 @@ namespace WirelessManager
                     }
                     else if (attribValue.ToUpper() == "TO-NAPID")
                     {
-                        mmsAPN = reader.GetAttribute("value");
+                        proxyApn = reader.GetAttribute("value");
                     }
                     else if (attribValue.ToUpper() == "PORTNBR")
                     {
@@ -810,14 +810,14 @@ namespace WirelessManager
                     if (addThisProfile)
                     {
                         // Remove the @WAP and @wap strings from the APN name
-                        mmsAPN = mmsAPN.Replace("@WAP", "");
-                        mmsAPN = mmsAPN.Replace("@wap", "");
+                        proxyApn = proxyApn.Replace("@WAP", "");
+                        proxyApn = proxyApn.Replace("@wap", "");
 
 
                         ProxyConItems proxyProfile = new ProxyConItems(connName,
                                                                        proxyIP,
                                                                        proxyPort,
-                                                                       mmsAPN,
+                                                                       proxyApn,
                                                                        domainKey);
                         ProxySettingsList.Add(proxyProfile);
                     }
@@ -827,7 +827,7 @@ namespace WirelessManager
                     connName = "";
                     proxyIP = "";
                     proxyPort = "";
-                    mmsAPN = "";
+                    proxyApn = "";
                     domainKey = "";
                     addThisProfile = false;
                 }
@@ -945,7 +945,7 @@ namespace WirelessManager
             UInt32 flag;
             Win32.RegistryGetDWORD(Win32.HKEY_LOCAL_MACHINE, Win32.REG_WM_ROOT,
                                     Win32.REG_WM_BUSY_FLAG, out flag);
-            if (flag == 1)
+            if (flag == Constants.SM_BUSY)
                return true;
            
             return false;

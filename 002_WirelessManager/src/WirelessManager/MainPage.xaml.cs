@@ -117,7 +117,7 @@ namespace WirelessManager
             {
                 // Marks a profile query as in progress; OnNavigatedTo clears the flag again with 0
                 // before it calls this method.
-                GPRSProfileList.SetBusyFlag(1);
+                GPRSProfileList.SetBusyFlag(Constants.SM_BUSY);
                 // ConfigXML.exe writes the GPRS profile list into the output file that is opened
                 // below.
                 Win32.LaunchExe("\\windows\\ConfigXML.exe", "SM_GETALLGPRSPROFILES");
@@ -254,37 +254,35 @@ namespace WirelessManager
         {
             Console.WriteLine("[WMGR] DataProvider : SetApplicationCondition(+)");
 
-            uint m_dwWirelessManagerOn = 0;
+            uint dwWirelessManagerOn = 0;
             // Any value other than 1, including a missing value read back as 0, disables all three
             // pivot items.
-            m_dwWirelessManagerOn = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "WirelessManagerOn");
-            Console.WriteLine("[WMGR] MainPage : REG_szWirelessManagerOn : {0}", m_dwWirelessManagerOn);
-            if (m_dwWirelessManagerOn != 1)
+            dwWirelessManagerOn = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "WirelessManagerOn");
+            Console.WriteLine("[WMGR] MainPage : REG_szWirelessManagerOn : {0}", dwWirelessManagerOn);
+            if (dwWirelessManagerOn != 1)
             {
                 PivotItemWifi.IsEnabled = false;
                 PivotItemCall.IsEnabled = false;
                 PivotItemNetworkProfile.IsEnabled = false;
             }
             // PivotWifi
-            uint m_dwPivotWifi = 0;
+            uint dwPivotWifi = 0;
             // The Wi-Fi pivot is kept only when PivotWifi is exactly 1.
-            m_dwPivotWifi = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "PivotWifi");
-            Console.WriteLine("[WMGR] MainPage : REG_szPivotWifi : {0}", m_dwPivotWifi);
-            if (m_dwPivotWifi != 1)
+            dwPivotWifi = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "PivotWifi");
+            Console.WriteLine("[WMGR] MainPage : REG_szPivotWifi : {0}", dwPivotWifi);
+            if (dwPivotWifi != 1)
             {
-                PivotItem r_Item = PivotItemWifi;
-                PivotWirelessManager.Items.Remove(r_Item);
+                PivotWirelessManager.Items.Remove(PivotItemWifi);
             }
 
             // PivotCall
-            uint m_dwPivotCall = 0;
+            uint dwPivotCall = 0;
             // The call pivot is kept only when PivotCall is exactly 1.
-            m_dwPivotCall = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "PivotCall");
-            Console.WriteLine("[WMGR] MainPage : REG_szPivotCall : {0}", m_dwPivotCall);
-            if (m_dwPivotCall != 1)
+            dwPivotCall = App.DataProvider.RegistryGetDWORD(App.HKEY_LOCAL_MACHINE, "System\\State\\Quavilor\\Phone\\WirelessManager", "PivotCall");
+            Console.WriteLine("[WMGR] MainPage : REG_szPivotCall : {0}", dwPivotCall);
+            if (dwPivotCall != 1)
             {
-                PivotItem r_Item2 = PivotItemCall;
-                PivotWirelessManager.Items.Remove(r_Item2);
+                PivotWirelessManager.Items.Remove(PivotItemCall);
             }
             Console.WriteLine("[WMGR] MainPage : SetApplicationCondition(-)");
         }
@@ -317,8 +315,7 @@ namespace WirelessManager
             if (dwPivotAPN == 0)
             {
                 // APN 자체를 비허용
-                PivotItem r_Item = PivotItemNetworkProfile;
-                PivotWirelessManager.Items.Remove(r_Item);
+                PivotWirelessManager.Items.Remove(PivotItemNetworkProfile);
             }
 
             if (dwApnAutomaticApnUI == 0)
@@ -340,10 +337,9 @@ namespace WirelessManager
             if (dwApnEditApnUI == 0)
             {
                 // Activation Profile 중에서  Edit APN을 허용/비허용
-                StackPanel r_Item = List_EditAPN;
                 // Removes the access point entry from the list, so EditApn_Click cannot be
                 // reached.
-                MainListBox_NetworkProfile.Items.Remove(r_Item);
+                MainListBox_NetworkProfile.Items.Remove(List_EditAPN);
             }
 
             Console.WriteLine("[WMGR] MainPage : SetApplicationCondition_APN(-)");
@@ -405,7 +401,7 @@ namespace WirelessManager
 
             // Clears the busy flag before IsApnPresent sets it again, so each return to this page
             // runs a new profile query.
-            GPRSProfileList.SetBusyFlag(0);
+            GPRSProfileList.SetBusyFlag(Constants.SM_NOTBUSY);
 
             // The button caption becomes edit when at least one profile exists and add when none
             // does.
