@@ -76,8 +76,8 @@ namespace WirelessManager.Effects
                     break;
             }
             // Execute the transition
-            PhoneApplicationPage mainPage = (PhoneApplicationPage)((PhoneApplicationFrame)Application.Current.RootVisual).Content;
-            ITransition transition = rotateTransition.GetTransition(mainPage);
+            PhoneApplicationPage currentPage = (PhoneApplicationPage)((PhoneApplicationFrame)Application.Current.RootVisual).Content;
+            ITransition transition = rotateTransition.GetTransition(currentPage);
             // The transition stops itself on completion, which releases the page from the
             // animation.
             transition.Completed += delegate
